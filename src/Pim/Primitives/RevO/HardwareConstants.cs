@@ -1,3 +1,4 @@
+using Keysight.ObtPhysics.NG.E7760x.Compensation;
 namespace Keysight.ObtPhysics.NG.E7760x
 {
     /// <summary>

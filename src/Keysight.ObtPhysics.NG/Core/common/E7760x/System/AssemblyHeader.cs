@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Keysight.ObtPhysics.PimDataBB0; // For BOARD_ID and hardware board definitions.
 using Keysight.ObtPhysics.NG.Core.IO;
 
 namespace Keysight.ObtPhysics.NG.E7760x
