@@ -196,7 +196,7 @@ namespace Keysight.ObtPhysics
         {
             for (int i = 0; i < HwSystemConfig.MAX_RH; i++)
             {
-                HwController currentController = m_InstrumentServices.GetController(HwSystemConfig.SensorType.RemoteHead, i);
+                HwController currentController = m_InstrumentServices.GetController(HwSystemConfig.SLOT_RH, i);
                 if (currentController != null)
                 {
                     DoLateInit(errors, currentController, "RhController." + i.ToString());
@@ -690,7 +690,7 @@ namespace Keysight.ObtPhysics
             if (rfRespData.QueryTriggerDac(RhTrigDacType.TrigDacAsk) != triggerValue)
             {
                 //Update trigger dac ask
-                rfRespData.UpdateTriggerDac(true, false, triggerValue);
+                rfRespData.UpdateTriggerDac(true, false, triggerValue, rfRespData.QueryTriggerDac(RhTrigDacType.TrigDacFsk1), rfRespData.QueryTriggerDac(RhTrigDacType.TrigDacFsk2));
             }
 
         }

@@ -1,3 +1,4 @@
+using LatchAddress = Keysight.ObtPhysics.NG.Core.IO.LatchAddress;
 using System;
 using System.Collections.Generic;
 using Keysight.ObtPhysics.NG.Core.Fpga;

@@ -1,3 +1,4 @@
+using LatchAddress = Keysight.ObtPhysics.NG.Core.IO.LatchAddress;
 using System.Collections.Generic;
 using System.Threading;
 using System.Diagnostics;

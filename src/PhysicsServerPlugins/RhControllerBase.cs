@@ -123,18 +123,18 @@ namespace Keysight.ObtPhysics.NG.E7760x
 		public abstract void LockAttenuators(bool isLocked);
 		public abstract bool AttenuatorsLocked();
 		public abstract void SetCalibrationFrequency(double freqHz);
-		public abstract void ProgramTxSequence(RhUcCompensatorResult[] Steps, RhTrigInput TrigIn, RhTrigType TrigType);
-		public abstract void ProgramRxSequence(RhDcCompensatorResult[] Steps, RhTrigInput TrigIn, RhTrigType TrigType);
-		public abstract void StartTxSequence();
-		public abstract void StartRxSequence();
-		public abstract void AbortTxSequence();
-		public abstract void AbortRxSequence();
-		public abstract void AdvanceTxSequence();
-		public abstract void AdvanceRxSequence();
-		public abstract int GetCurrentRxSequenceStep();
-		public abstract int GetCurrentTxSequenceStep();
-		public abstract bool TxSequenceRunning();
-		public abstract bool RxSequenceRunning();
+		public virtual void ProgramTxSequence(RhUcCompensatorResult[] Steps, RhTrigInput TrigIn, RhTrigType TrigType) { throw new NotImplementedException(); }
+		public virtual void ProgramRxSequence(RhDcCompensatorResult[] Steps, RhTrigInput TrigIn, RhTrigType TrigType) { throw new NotImplementedException(); }
+		public virtual void StartTxSequence() { throw new NotImplementedException(); }
+		public virtual void StartRxSequence() { throw new NotImplementedException(); }
+		public virtual void AbortTxSequence() { throw new NotImplementedException(); }
+		public virtual void AbortRxSequence() { throw new NotImplementedException(); }
+		public virtual void AdvanceTxSequence() { throw new NotImplementedException(); }
+		public virtual void AdvanceRxSequence() { throw new NotImplementedException(); }
+		public virtual int GetCurrentRxSequenceStep() { throw new NotImplementedException(); }
+		public virtual int GetCurrentTxSequenceStep() { throw new NotImplementedException(); }
+		public virtual bool TxSequenceRunning() { throw new NotImplementedException(); }
+		public virtual bool RxSequenceRunning() { throw new NotImplementedException(); }
 
 		public RhControllerBase(
 			IOManager						im, 

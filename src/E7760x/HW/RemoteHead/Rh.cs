@@ -25,6 +25,10 @@ namespace Keysight.ObtPhysics.NG.E7760x
         LowIfSingle,
         LowIfDouble,
         HighIfSingle,
+        FullRbw,
+        Local,
+        LowIf0 = LowIfSingle,
+        LowIf1 = LowIfDouble,
     }
 
     /// <summary>
@@ -86,6 +90,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         PropsimCiu      = 2, // PXT CIU.
         Bugatti         = 3, // Bugatti.
         VXTII           = 4,
+        LowBand         = 5,
     }
 
     /// <summary>
@@ -114,7 +119,8 @@ namespace Keysight.ObtPhysics.NG.E7760x
         TxOut_B = 0x08,
         RxFbIn = 0x10,
         RxFbOut = 0x20,
-        All = TxFbIn | TxFbOut | TxOut_A | TxOut_B | RxFbIn | RxFbOut
+        All = TxFbIn | TxFbOut | TxOut_A | TxOut_B | RxFbIn | RxFbOut,
+        TxX = TxOut_A, TxY = TxOut_B, FilterTx = TxFbOut, FilterRx = RxFbOut, FilterTx_RxOut = TxFbIn, FilterRx_TxOut = RxFbIn
     };
 
     /// <summary>
@@ -123,7 +129,8 @@ namespace Keysight.ObtPhysics.NG.E7760x
     public enum RhTrigDacType {
         TrigDacAsk,
         TrigDacFsk1,
-        TrigDacFsk2
+        TrigDacFsk2,
+        TRIGGER = TrigDacAsk, ASK = TrigDacAsk, AM_CAL_DAC_EN = TrigDacAsk, FSK_CAL_DAC_EN_FSK_1 = TrigDacFsk1, FSK_CAL_DAC_EN_FSK_2 = TrigDacFsk2
     };
 
     /// <summary>
@@ -171,7 +178,8 @@ namespace Keysight.ObtPhysics.NG.E7760x
     {
         Off,
         Fixed,
-        Variable
+        Variable,
+        Low = Off
     };
 
     /// <summary>

@@ -1,3 +1,4 @@
+using LatchAddress = Keysight.ObtPhysics.NG.Core.IO.LatchAddress;
 using Agilent.Physics;
 using Agilent.Physics.Logging;
 using Keysight.ObtPhysics.NG.Core;

@@ -1,3 +1,4 @@
+using LatchAddress = Keysight.ObtPhysics.NG.Core.IO.LatchAddress;
 using Keysight.ObtPhysics.NG.Core.IO;
 using Keysight.ObtPhysics.NG.Core.CalFiles;
 using System;
