@@ -482,5 +482,21 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
                 PhysicsTrace.Trace(TraceEventType.Information, "Unable to write CSV file: " + e.Message);
             }
         }
+
+        /// <summary>
+        /// DAC setting for an attenuation, limited to maxdB, from the file's attenuation column 1.
+        /// </summary>
+        public static int QueryHeadDacSetting(Keysight.ObtPhysics.NG.Core.CalFiles.CalFile file, double attenSettingdB, double maxdB)
+        {
+            return QueryHeadDacSetting(file, attenSettingdB, maxdB, DAC_SENS_ATTEN_COL);
+        }
+
+        /// <summary>
+        /// Attenuation in dB of a DAC setting, from the file's attenuation column 1.
+        /// </summary>
+        public static double QueryHeadDacAtten(Keysight.ObtPhysics.NG.Core.CalFiles.CalFile file, int dacSetting)
+        {
+            return QueryHeadDacAtten(file, dacSetting, 0, DAC_SENS_ATTEN_COL);
+        }
     }
 }
