@@ -424,6 +424,9 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
             get { return null; }
         }
 
+        /// <summary>
+        /// Loads the default data, or zeros where none ships; false when the default data could not be read.
+        /// </summary>
         private bool LoadDefaultData()
         {
             string text = null;
@@ -458,8 +461,9 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
         }
 
         /// <summary>
-        /// The cal-file text of the data (DESIGN "Formats"): the valid columns of the valid rows when only
-        /// part of sub-table 0 is valid, else of every row of every sub-table.
+        /// The cal-file text of the data: key=value header lines, a "data" line, then one line per row of
+        /// ','-separated values (sub-table 0's rows first), in invariant culture. It holds the valid columns of
+        /// the valid rows when only part of sub-table 0 is valid, else of every row of every sub-table.
         /// </summary>
         internal string ToText()
         {
