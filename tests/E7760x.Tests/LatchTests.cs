@@ -132,6 +132,12 @@ namespace E7760x.Tests
                 BuildMultiLatchesFromFile(resource, rhAccess, asm, Errors);
                 return this;
             }
+
+            public void BuildFrom(string testResource, MultiDeviceParserInfo device)
+            {
+                XmlLatchCreator.Sac.Scan(typeof(RFHeadAddress).Assembly);
+                BuildMultiLatchesFromFile(testResource, new List<MultiDeviceParserInfo> { device }, typeof(LatchTests).Assembly, Errors);
+            }
         }
 
         private static uint Register(RHSession head, uint offset)
@@ -176,7 +182,17 @@ namespace E7760x.Tests
             HeadIOManager io = new HeadIOManager().Build("Keysight.ObtPhysics.NG.xml.NoSuchMap.xml", new RHSession(233, 1));
             Assert.Contains(io.Errors, e => e.Contains("not found"));
             Assert.Null(io.GetLatch("RH FPGA_VER_0"));
-            Assert.Null(new HeadIOManager().Build(M1740, new RHSession(233, 1)).GetLatch("RH NO_SUCH_LATCH_0"));
+
+            io = new HeadIOManager();
+            RHSession head = new RHSession(233, 1);
+            MultiDeviceParserInfo device = new MultiDeviceParserInfo { id = 0, ioSession = head };
+            io.BuildFrom("FaultyLatches.xml", device);
+            Assert.Equal(new[] { 6, 7, 8, 9, 10, 11, 12 }, io.Errors.Take(7).Select(e => int.Parse(e.Split("line ")[1].Split(':')[0])));
+            Assert.EndsWith("RH GOOD_0 defined twice", io.Errors[7]);
+            Assert.Equal(new[] { "RH GOOD_0" }, io.GetSupportedLatchNames());
+            head.WriteLatch(0x100, 4, 0xA5A5);
+            Assert.Equal(0xA5ul, io.GetLatch("RH GOOD_0").Value);
+            Assert.Null(io.GetLatch("RH NOWHERE_0"));
         }
 
         [Fact]

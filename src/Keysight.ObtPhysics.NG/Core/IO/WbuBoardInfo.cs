@@ -20,7 +20,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO
         private const int HEADER_SIZE = 128;
         private const ushort FORMAT = 1;
         private const uint RETRIES = 2;
-        private static readonly byte[] s_magic = Encoding.ASCII.GetBytes("WBUH");
+        private static readonly byte[] m_magic = Encoding.ASCII.GetBytes("WBUH");
 
         // Text fields: offset, length
         private const int PART_NUMBER = 12, PART_NUMBER_LENGTH = 24;
@@ -112,7 +112,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO
                 PendingName = Name;
             }
             byte[] header = new byte[HEADER_SIZE];
-            Array.Copy(s_magic, header, s_magic.Length);
+            Array.Copy(m_magic, header, m_magic.Length);
             PutUInt16(header, 4, FORMAT);
             PutUInt16(header, 6, PendingHardwareRevision);
             PutUInt16(header, 8, PendingOptionFlags);
@@ -140,7 +140,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO
                 HeaderValid = false;
                 return;
             }
-            HeaderValid = header[0] == s_magic[0] && header[1] == s_magic[1] && header[2] == s_magic[2] && header[3] == s_magic[3]
+            HeaderValid = header[0] == m_magic[0] && header[1] == m_magic[1] && header[2] == m_magic[2] && header[3] == m_magic[3]
                 && BitConverter.ToUInt16(header, 4) == FORMAT && BitConverter.ToUInt32(header, CRC) == Crc32(header, CRC);
             if (!HeaderValid)
             {

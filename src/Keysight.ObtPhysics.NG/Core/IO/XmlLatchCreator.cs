@@ -81,14 +81,14 @@ namespace Keysight.ObtPhysics.NG.Core.IO
     /// </summary>
     public static class XmlLatchCreator
     {
-        private static readonly AddressConverterScanner s_scanner = new AddressConverterScanner();
+        private static readonly AddressConverterScanner m_scanner = new AddressConverterScanner();
 
         /// <summary>
         /// The address types known to the creator.
         /// </summary>
         public static AddressConverterScanner Sac
         {
-            get { return s_scanner; }
+            get { return m_scanner; }
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO
             {
                 throw new FormatException("address without a type");
             }
-            Address address = s_scanner.Create(typeName, session);
+            Address address = m_scanner.Create(typeName, session);
             if (address == null)
             {
                 throw new FormatException("unknown address type " + typeName);
