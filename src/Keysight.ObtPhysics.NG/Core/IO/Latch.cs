@@ -143,7 +143,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO
         /// <summary>
         /// The latch's line of the latch document.
         /// </summary>
-        public virtual string GetDumpLine()
+        internal string GetDumpLine()
         {
             LatchInfoDocumentBuilder info = m_address != null ? m_address.GetDumpInfo()
                 : new LatchInfoDocumentBuilder("BD", Access.ToString(), Width, 0, 0);
