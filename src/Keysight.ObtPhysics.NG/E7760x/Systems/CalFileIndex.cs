@@ -1,0 +1,127 @@
+namespace Keysight.ObtPhysics.NG.E7760x.Systems
+{
+    /// <summary>
+    /// Absolute cal-file numbers the M1740A head reads: base-box user flatness and trigger DAC tables,
+    /// and the SEM LO tables the head builds in memory (to which the head's file offset is added).
+    /// </summary>
+    public enum CalFileIndex
+    {
+        DC_USER_FLATNESS_RESPONSE_CAL_FILE_OFFSET = 6161,
+        DC_USER_FLATNESS_CORRECTION_CAL_FILE_OFFSET = 6162,
+        DC_HIPWR_USER_FLATNESS_CORRECTION_CAL_FILE_OFFSET = 6163,
+        UC_USER_FLATNESS_RESPONSE_CAL_FILE_OFFSET = 7161,
+        UC_USER_FLATNESS_CORRECTION_CAL_FILE_OFFSET = 7162,
+        TRIGGER_DAC = 7165,
+        HEAD_SEM_LO_FREQUENCIES_FILE_OFFSET = 208000,
+        HEAD_SEM_11AD_LO_FREQUENCIES_FILE_OFFSET = 208001,
+        HEAD_SEM_CAPTURE_LO_FREQUENCIES_FILE_OFFSET = 208002,
+    }
+
+    /// <summary>
+    /// M1740A head cal-file numbers for head 0 (the head's file offset, 200 * LogicalId, is added),
+    /// as defined in xml/CalFilesHead_M1740A_*.xml (8000..8072) and xml/CalFilesHeadNoFlash_M1740A_1.xml (8100..8193).
+    /// The names are the cal-file names.
+    /// </summary>
+    public enum CalFileIndexOffset
+    {
+        // Up-converter factory data (flash)
+        HEAD_UC_FREQUENCY_CHANNEL_DEF = 8000,
+        HEAD_UC_FLATNESS_FREQ = 8001,
+        HEAD_UC_SIDEBAND_SELECTION = 8002,
+        HEAD_UC_A_ATTEN_USB_RESPONSE = 8003,
+        HEAD_UC_A_ATTEN_LSB_RESPONSE = 8004,
+        HEAD_UC_B_ATTEN_USB_RESPONSE = 8005,
+        HEAD_UC_B_ATTEN_LSB_RESPONSE = 8006,
+        HEAD_UC_A_AMP_USB_RESPONSE = 8007,
+        HEAD_UC_A_AMP_LSB_RESPONSE = 8008,
+        HEAD_UC_B_AMP_USB_RESPONSE = 8009,
+        HEAD_UC_B_AMP_LSB_RESPONSE = 8010,
+        HEAD_UC_AT2_RESPONSE = 8011,
+        HEAD_UC_ATTMOD_RESPONSE = 8012,
+        HEAD_UC_ATTMOD_SENSITIVITY = 8013,
+        HEAD_UC_SIDEBAND_ATTEN_OFFSET = 8014,
+        HEAD_UC_AT2_DEFAULT = 8015,
+        HEAD_UC_ATTMOD_DEFAULT = 8016,
+        HEAD_UC_FSC_ATT1_DEFAULT = 8017,
+        HEAD_UC_TARGET_ATTEN = 8018,
+        HEAD_UC_TRANSITION_OFFSET = 8019,
+        HEAD_UC_REF_POWER_PK = 8020,
+        HEAD_UC_REF_VOLTAGE_PK = 8021,
+        HEAD_UC_TEMPERATURE_COMPENSATION = 8022,
+        HEAD_UC_VVA_TEMPERATURE_COMPENSATION = 8023,
+        TXIF_ATTMOD_BASE_MILLIDB = 8024,
+        MOD1IF_ATTEN_RESP = 8025,
+        MOD1MIXER_CM = 8026,
+        MOD1IQ_OFFSET_USB = 8027,
+        MOD1IQ_OFFSET_LSB = 8028,
+        MOD1IQ_PHASE_USB = 8029,
+        MOD1IQ_PHASE_LSB = 8030,
+
+        // Down-converter factory data (flash)
+        HEAD_DC_FREQUENCY_CHANNEL_DEF = 8040,
+        HEAD_DC_FLATNESS_FREQ = 8041,
+        HEAD_DC_SIDEBAND_SELECTION = 8042,
+        HEAD_DC_A_ATTEN_USB_RESPONSE = 8043,
+        HEAD_DC_A_ATTEN_LSB_RESPONSE = 8044,
+        HEAD_DC_B_ATTEN_USB_RESPONSE = 8045,
+        HEAD_DC_B_ATTEN_LSB_RESPONSE = 8046,
+        HEAD_DC_A_AMP_USB_RESPONSE = 8047,
+        HEAD_DC_A_AMP_LSB_RESPONSE = 8048,
+        HEAD_DC_B_AMP_USB_RESPONSE = 8049,
+        HEAD_DC_B_AMP_LSB_RESPONSE = 8050,
+        HEAD_DC_ATT_DEMOD_RESPONSE = 8051,
+        HEAD_DC_ATT_DEMOD_SENSITIVITY = 8052,
+        HEAD_DC_PORT_OFFSET = 8053,
+        HEAD_DC_AT2_DEFAULT = 8054,
+        HEAD_DC_ATT_DEMOD_DEFAULT = 8055,
+        HEAD_DC_IF_ATT1_DEFAULT = 8056,
+        HEAD_DC_FE_REF_POWER_PK = 8057,
+        HEAD_DC_REF_POWER = 8058,
+        HEAD_DC_REF_VOLTAGE = 8059,
+        HEAD_DC_TEMPERATURE_COMPENSATION = 8060,
+        DEMOD1IQ_PHASE_USB = 8061,
+        DEMOD1IQ_PHASE_LSB = 8062,
+        DEMOD1IQ_GAIN_USB = 8063,
+        DEMOD1IQ_GAIN_LSB = 8064,
+
+        // IF cable and LO factory data (flash)
+        HEAD_IF_CABLE_TABLE_FREQUENCY_INDEX_CAL_FILE_OFFSET = 8070,
+        HEAD_LO_ATTEN_SETTING = 8071,
+        HEAD_LO_POWER_SETTING = 8072,
+
+        // Tables computed from the factory data when the cal data is built (no flash)
+        SOURCE_ATTEN_A_PATH_SETTING = 8100,
+        SOURCE_ATTEN_B_PATH_SETTING = 8101,
+        SOURCE_AMP_A_PATH_SETTING = 8102,
+        SOURCE_AMP_B_PATH_SETTING = 8103,
+        SOURCE_ATTEN_A_PATH_FLATNESS = 8104,
+        SOURCE_ATTEN_B_PATH_FLATNESS = 8105,
+        SOURCE_AMP_A_PATH_FLATNESS = 8106,
+        SOURCE_AMP_B_PATH_FLATNESS = 8107,
+        HEAD_DC_A_ATTEN_PATH_SETTING = 8110,
+        HEAD_DC_B_ATTEN_PATH_SETTING = 8111,
+        HEAD_DC_A_AMP_PATH_SETTING = 8112,
+        HEAD_DC_B_AMP_PATH_SETTING = 8113,
+        RF_A_ATTEN_PATH_FLATNESS = 8114,
+        RF_B_ATTEN_PATH_FLATNESS = 8115,
+        RF_A_AMP_PATH_FLATNESS = 8116,
+        RF_B_AMP_PATH_FLATNESS = 8117,
+
+        // Alignment data (no flash)
+        ALIGN_MOD1IQ_OFFSET = 8120,
+        ALIGN_MOD1IQ_PHASE = 8121,
+        ALIGN_MOD1GAIN_OFFSET = 8122,
+        ALIGN_DEMOD1IQ_PHASE = 8123,
+        ALIGN_DEMOD1IQ_GAIN = 8124,
+        ALIGN_DEMOD1GAIN_OFFSET = 8125,
+        HEAD_DC_IF_CABLE_LOSS = 8190,
+        HEAD_UC_IF_CABLE_LOSS = 8191,
+        DC_LO_ATTENUATION = 8192,
+        UC_LO_ATTENUATION = 8193,
+
+        // Names of the SEM LO tables built in memory; their numbers are the CalFileIndex ones
+        HEAD_SEM_LO_FREQUENCIES = 208000,
+        HEAD_SEM_11AD_LO_FREQUENCIES = 208001,
+        HEAD_SEM_CAPTURE_LO_FREQUENCIES = 208002,
+    }
+}
