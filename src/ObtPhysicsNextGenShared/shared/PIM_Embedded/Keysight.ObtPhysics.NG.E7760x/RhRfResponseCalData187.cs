@@ -1,3 +1,4 @@
+using Keysight.ObtPhysics.NG.E7760x.Compensation;
 using Agilent.PhysicsServices.ErrorManagement;
 
 using Keysight.ObtPhysics.NG.Core.CalFiles;
