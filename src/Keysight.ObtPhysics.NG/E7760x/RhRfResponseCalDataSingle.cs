@@ -17,8 +17,10 @@ namespace Keysight.ObtPhysics.NG.E7760x
     /// the compensator's queries from them.
     /// Cal file conventions (as for the 213 head): powers and attenuations in milli-dB, frequencies in kHz.
     /// - channel definitions (UC and DC): one row per channel; columns LO, RF min, RF max and, when present,
-    ///   the transmit filter select (0 = 24 GHz filter, else 28 GHz filter);
+    ///   the transmit filter select (non-zero sets TX_24G_28G_SEL);
     /// - flatness frequency indexes: one row per flatness point, one column per channel (SEM: per SEM LO);
+    /// - SEM extra LO frequencies: one LO per row; SEM atten flatness file k and column k of the SEM flatness
+    ///   frequency index hold the DC flatness measured at the LO of row k;
     /// - DC atten flatness and temp comp: one row per flatness point, one column per receiver atten state;
     /// - DC atten settings: one row per receiver atten state; columns ATT6:4, ATT7:2, ATT7:3;
     /// - UC atten settings: one row per source atten state; columns ATT6:1, ATT6:2, ATT7:1;
@@ -28,6 +30,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
     ///   of that attenuator (column k = k dB); they give the UC path response at the default attenuators
     ///   (ATT7:1 at its minimum, ATT6x at its default);
     /// - per-channel power mode offsets: one row per flatness point, the offset in column 1;
+    /// - UC and DC references and the UC reference temp comp: one row per IF cable alignment point;
     /// - fixed power mode offsets, the DC high power threshold, the UC attenuator defaults, the LO drive and
     ///   the target IF drives: one value per channel.
     /// </summary>
