@@ -1,0 +1,22 @@
+using System.Linq;
+using Xunit;
+
+namespace E7760x.Tests
+{
+    public class PlatformTests
+    {
+        [Theory]
+        [InlineData("233.1", "M1740A")]
+        [InlineData("213.0", "M1720A")]
+        public void BuildsWithTheSimulatedHeadAndReportsItsMissingBoardHeader(string head, string model)
+        {
+            using (SimulatedPlatform sim = new SimulatedPlatform(head))
+            {
+                Assert.True(sim.Built, string.Join("; ", sim.Errors));
+                Assert.Equal(model, sim.Head.Model);
+                Assert.Contains(sim.Errors, e => e.Contains("Board header missing for Head_0"));
+                Assert.DoesNotContain(sim.Errors, e => e.Contains("Failed") || e.Contains("mismatch"));
+            }
+        }
+    }
+}
