@@ -1,4 +1,5 @@
 using System.Linq;
+using Keysight.ObtPhysics.NG.E7760x;
 using Xunit;
 
 namespace E7760x.Tests
@@ -16,6 +17,17 @@ namespace E7760x.Tests
                 Assert.Equal(model, sim.Head.Model);
                 Assert.Contains(sim.Errors, e => e.Contains("Board header missing for Head_0"));
                 Assert.DoesNotContain(sim.Errors, e => e.Contains("Failed") || e.Contains("mismatch"));
+            }
+        }
+
+        [Fact]
+        public void AnOlderHeadGetsItsControllerAndTheMissingCalFileSetIsReported()
+        {
+            using (SimulatedPlatform sim = new SimulatedPlatform("187.2"))
+            {
+                Assert.False(sim.Built);
+                Assert.IsType<RhControllerSingle>(sim.Head);
+                Assert.Contains(sim.Errors, e => e.StartsWith("BuildSystem.HLControl Failed") && e.Contains("8181"));
             }
         }
     }
