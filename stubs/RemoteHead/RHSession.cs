@@ -2,7 +2,8 @@
 // kept in memory (a read returns what was written; the version registers give the head's FPGA and firmware
 // versions, the temperature registers a room temperature), its APP, FPGA and CAL flashes too (erased = 0xFF,
 // programming clears bits), with the bounds and alignment errors of the real ones. A head is found only for
-// simulation: the setting E7760X_SIM_HEAD ("hwId.hwRev", default 233.1) names it.
+// simulation: the setting E7760X_SIM_HEAD ("hwId.hwRev", default 233.1) names it. A head stays connected to its
+// instrument (the configuration folder E7760X_CONFIG_DIR): opening it again finds the same head, flashes and all.
 using System;
 using System.Collections.Generic;
 
@@ -39,6 +40,8 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
         private const uint TRANSFER_PAGES = 4;
 
+        private static readonly Dictionary<string, RHSession> m_opened = new Dictionary<string, RHSession>();
+
         private readonly Dictionary<uint, uint> m_registers = new Dictionary<uint, uint>();
         private readonly SimulatedFlash[] m_flashes;
         private readonly uint m_fpgaVersion;
@@ -59,10 +62,10 @@ namespace Keysight.ObtPhysics.NG.E7760x
             RhControl = new RhControl();
             switch (hwId)
             {
-                case 187: m_fpgaVersion = 0x01870200; m_firmwareVersion = 0x01870201; break;
-                case 205: m_fpgaVersion = 0x02050100; m_firmwareVersion = 0x02050101; break;
-                case 213: m_fpgaVersion = 0x02130100; m_firmwareVersion = 0x02130101; break;
-                case 233: m_fpgaVersion = 0x02330300; m_firmwareVersion = 0x02330301; break;
+                case 187: m_fpgaVersion = 0x01870200; m_firmwareVersion = 0x12870201; break;
+                case 205: m_fpgaVersion = 0x02050100; m_firmwareVersion = 0x12050101; break;
+                case 213: m_fpgaVersion = 0x02130100; m_firmwareVersion = 0x12130101; break;
+                case 233: m_fpgaVersion = 0x02330300; m_firmwareVersion = 0x12330301; break;
             }
             bool older = hwId == 187 || hwId == 205;
             SimulatedFlash fpga;
@@ -85,8 +88,8 @@ namespace Keysight.ObtPhysics.NG.E7760x
         public RhControl RhControl { get; private set; }
 
         /// <summary>
-        /// Opens the head the setting E7760X_SIM_HEAD names when asked for simulation; without simulation no
-        /// head is found.
+        /// Opens the head the setting E7760X_SIM_HEAD names when asked for simulation (the head already opened for
+        /// this configuration folder when there is one); without simulation no head is found.
         /// </summary>
         public static bool FindAndOpen(List<string> errList, bool isIOSimulation, out RHSession session)
         {
@@ -107,7 +110,15 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 errList.Add("E7760X_SIM_HEAD must be hwId.hwRev, not " + setting);
                 return false;
             }
-            session = new RHSession(id, rev);
+            string key = Environment.GetEnvironmentVariable("E7760X_CONFIG_DIR") + "|" + setting;
+            lock (m_opened)
+            {
+                if (!m_opened.TryGetValue(key, out session))
+                {
+                    session = new RHSession(id, rev);
+                    m_opened.Add(key, session);
+                }
+            }
             return true;
         }
 
