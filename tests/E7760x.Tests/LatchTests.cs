@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
+using System.IO;
+using System.Xml.Linq;
 using Keysight.ObtPhysics.NG.Core.IO;
 using Keysight.ObtPhysics.NG.Core.IO.LatchAddress;
 using Keysight.ObtPhysics.NG.E7760x;
@@ -15,8 +16,6 @@ namespace E7760x.Tests
     /// </summary>
     public class LatchTests
     {
-        private const string M1740 = "Keysight.ObtPhysics.NG.xml.RemoteHeadLatches_M1740_1.xml";
-        private const string M1720 = "Keysight.ObtPhysics.NG.xml.RemoteHeadLatches_M1720.xml";
         private const uint REG_POWER = 0x020, REG_LEDS = 0x024, REG_X_TX0 = 0x110;
 
         // Latch names the controllers bind (without "RH " and "_<head>"), besides PLL_REG_0..12
@@ -107,37 +106,32 @@ namespace E7760x.Tests
             "Y_TX_FB_OUT_SPDT_F1_F2_CTRL Y_TX_FB_OUT_TOP_SPDT_SEL_CTRL Y_TX_ROUTE_TO_A_CTRL";
 
         /// <summary>
-        /// Builds latch maps as IOManagerE776X does (PlatformE7760X sets the device fields so).
+        /// The heads' latches as PlatformE7760X builds them (its MultiDeviceParserInfo fields), head h as instance h.
         /// </summary>
-        private class HeadIOManager : IOManager
+        private static IOManagerE776X Build(List<string> errors, params RHSession[] heads)
         {
-            public readonly List<string> Errors = new List<string>();
-
-            public HeadIOManager Build(string resource, params RHSession[] heads)
+            IOManagerE776X io = new IOManagerE776X();
+            List<MultiDeviceParserInfo> rhAccess = new List<MultiDeviceParserInfo>();
+            for (int h = 0; h < heads.Length; ++h)
             {
-                Assembly asm = typeof(RFHeadAddress).Assembly;
-                XmlLatchCreator.Sac.Scan(asm);
-                object headLock = new object();
-                List<MultiDeviceParserInfo> rhAccess = new List<MultiDeviceParserInfo>();
-                for (int h = 0; h < heads.Length; ++h)
-                {
-                    MultiDeviceParserInfo adapter;
-                    adapter.id = h;
-                    adapter.offset = 0x8090000;
-                    adapter.offsetIncrement = false;
-                    adapter.ioSession = heads[h];
-                    adapter.latchLockGroup = headLock;
-                    rhAccess.Add(adapter);
-                }
-                BuildMultiLatchesFromFile(resource, rhAccess, asm, Errors);
-                return this;
+                MultiDeviceParserInfo adapter;
+                adapter.id = h;
+                adapter.offset = 0x8090000;
+                adapter.offsetIncrement = false;
+                adapter.ioSession = heads[h];
+                adapter.latchLockGroup = io.GetLockGroupForRemoteHead();
+                rhAccess.Add(adapter);
             }
+            io.BuildRemoteHeadLatches(errors, rhAccess);
+            return io;
+        }
 
-            public void BuildFrom(string testResource, MultiDeviceParserInfo device)
-            {
-                XmlLatchCreator.Sac.Scan(typeof(RFHeadAddress).Assembly);
-                BuildMultiLatchesFromFile(testResource, new List<MultiDeviceParserInfo> { device }, typeof(LatchTests).Assembly, Errors);
-            }
+        private static IOManagerE776X Build(RHSession head)
+        {
+            List<string> errors = new List<string>();
+            IOManagerE776X io = Build(errors, head);
+            Assert.Empty(errors);
+            return io;
         }
 
         private static uint Register(RHSession head, uint offset)
@@ -159,9 +153,9 @@ namespace E7760x.Tests
             };
             foreach (var map in maps)
             {
-                HeadIOManager io = new HeadIOManager().Build("Keysight.ObtPhysics.NG.xml." + map.Resource + ".xml",
-                    new RHSession(map.HwId, map.HwRev), new RHSession(map.HwId, map.HwRev));
-                Assert.Empty(io.Errors);
+                List<string> errors = new List<string>();
+                IOManagerE776X io = Build(errors, new RHSession(map.HwId, map.HwRev), new RHSession(map.HwId, map.HwRev));
+                Assert.Empty(errors);
                 IEnumerable<string> names = (RhControllerBase + " " + map.Names).Split(' ');
                 if (map.Names != RhControllerDouble)
                 {
@@ -177,29 +171,39 @@ namespace E7760x.Tests
         }
 
         [Fact]
-        public void MapFaultsAreReportedAndTheirLinesSkipped()
+        public void UnknownHeadsAndMapFaultsAreReportedAndTheirLatchesSkipped()
         {
-            HeadIOManager io = new HeadIOManager().Build("Keysight.ObtPhysics.NG.xml.NoSuchMap.xml", new RHSession(233, 1));
-            Assert.Contains(io.Errors, e => e.Contains("not found"));
+            List<string> errors = new List<string>();
+            IOManagerE776X io = Build(errors, new RHSession(233, 4), new RHSession(999, 0), new RHSession(187, 5));
+            Assert.Equal(new[] { "Unknown M1740A Hardware Revision.", "Unknown mmWHead Hardware Id: 999", "Unknown mmWHead Hardware Revision." }, errors);
             Assert.Null(io.GetLatch("RH FPGA_VER_0"));
+            Assert.Null(io.GetLatch("RH FPGA_VER_1"));
+            Assert.NotNull(io.GetLatch("RH PLL_REG_0_2"));
 
-            io = new HeadIOManager();
             RHSession head = new RHSession(233, 1);
             MultiDeviceParserInfo device = new MultiDeviceParserInfo { id = 0, ioSession = head };
-            io.BuildFrom("FaultyLatches.xml", device);
-            Assert.Equal(new[] { 6, 7, 8, 9, 10, 11, 12 }, io.Errors.Take(7).Select(e => int.Parse(e.Split("line ")[1].Split(':')[0])));
-            Assert.EndsWith("RH GOOD_0 defined twice", io.Errors[7]);
-            Assert.Equal(new[] { "RH GOOD_0" }, io.GetSupportedLatchNames());
+            io.BuildRemoteHeadLatches(errors, new List<MultiDeviceParserInfo> { device, device });
+            Assert.EndsWith("Latch RH FPGA_VER_0 defined twice", errors[3]);
+            Assert.All(errors.Skip(3), e => Assert.EndsWith("_0 defined twice", e));
+
+            XDocument map;
+            using (Stream stream = typeof(LatchTests).Assembly.GetManifestResourceStream("FaultyLatches.xml"))
+            {
+                map = XDocument.Load(stream, LoadOptions.SetLineInfo);
+            }
+            List<string> faults = new List<string>();
+            List<Latch> latches = XmlLatchCreator.CreateLatches(map.Root, device, faults);
+            Assert.Equal(new[] { 6, 7, 8, 9, 10, 11, 12 }, faults.Select(e => int.Parse(e.Split("line ")[1].Split(':')[0])));
+            Assert.Equal(new[] { "RH GOOD_0", "RH GOOD_0" }, latches.Select(l => l.Name));
             head.WriteLatch(0x100, 4, 0xA5A5);
-            Assert.Equal(0xA5ul, io.GetLatch("RH GOOD_0").Value);
-            Assert.Null(io.GetLatch("RH NOWHERE_0"));
+            Assert.Equal(0xA5ul, latches[0].Value);
         }
 
         [Fact]
         public void WritesChangeTheirFieldOfTheHeadRegisterAndReadsReturnIt()
         {
             RHSession head = new RHSession(233, 1);
-            HeadIOManager io = new HeadIOManager().Build(M1740, head);
+            IOManagerE776X io = Build(head);
             Latch red = io.GetLatch("RH LED_TOP_R_0"), blue = io.GetLatch("RH LED_TOP_B_0");
 
             red.Write(1);
@@ -223,7 +227,7 @@ namespace E7760x.Tests
         public void LazyWriteWritesOnlyAChangedValueAndLockKeepsTheCodesWritesOut()
         {
             RHSession head = new RHSession(213, 0);
-            HeadIOManager io = new HeadIOManager().Build(M1720, head);
+            IOManagerE776X io = Build(head);
             Latch en12 = io.GetLatch("RH EN_P12_0");
             en12.LazyWrite(1);
             Assert.Equal(1u, Register(head, REG_POWER));
@@ -248,7 +252,7 @@ namespace E7760x.Tests
         public void DeferredWritesReachTheHeadAtTheEndOnlyWhenChangedOrForced()
         {
             RHSession head = new RHSession(233, 1);
-            HeadIOManager io = new HeadIOManager().Build(M1740, head);
+            IOManagerE776X io = Build(head);
             Latch paIso = io.GetLatch("RH X_A_TX_PA_ISO_CTRL_0"), sw2 = io.GetLatch("RH X_C_IF_TX_SW2_0");
 
             paIso.Ctrl(RFHeadAddress.CTRL_DEFER_START);
