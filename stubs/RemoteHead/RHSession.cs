@@ -17,6 +17,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         // Error codes
         public const int ERR_NOT_CONNECTED = 0x01;  // rebooted, not yet reconnected (GetStatus with reconnect)
         public const int ERR_ARGUMENT = 0x02;       // buffer, node or value out of range
+        public const uint ABUS_LAST_NODE = 127;     // analog test-bus nodes 0..127
         public const int ERR_REGISTER = 0x10;       // register offset outside the register space or not 4-aligned
         public const int ERR_REGISTER_SIZE = 0x11;  // access size not 1, 2 or 4 bytes
         public const int FLASH_ERR_RANGE = 0x20;    // beyond the end of the flash
@@ -295,7 +296,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 {
                     return ERR_NOT_CONNECTED;
                 }
-                return node < RH_Abus.ABUS_0 || node > RH_Abus.ABUS_7 ? ERR_ARGUMENT : 0;
+                return (uint)node > ABUS_LAST_NODE ? ERR_ARGUMENT : 0;
             }
         }
 

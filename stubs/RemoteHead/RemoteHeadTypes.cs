@@ -21,18 +21,10 @@ namespace Keysight.ObtPhysics.NG.E7760x
     }
 
     /// <summary>
-    /// The nodes of a head's analog test bus.
+    /// The nodes of a head's analog test bus, numbered 0 to 127 (the controllers cast their node numbers).
     /// </summary>
     public enum RH_Abus
     {
-        ABUS_0 = 0,
-        ABUS_1 = 1,
-        ABUS_2 = 2,
-        ABUS_3 = 3,
-        ABUS_4 = 4,
-        ABUS_5 = 5,
-        ABUS_6 = 6,
-        ABUS_7 = 7,
     }
 
     /// <summary>
