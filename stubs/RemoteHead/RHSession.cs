@@ -1,6 +1,7 @@
 // Stand-in for the remote head hardware (a device): the session to a simulated head. Its latch registers are
 // kept in memory (a read returns what was written; the version registers give the head's FPGA and firmware
-// versions, the temperature registers a room temperature), its APP, FPGA and CAL flashes too (erased = 0xFF,
+// versions, the temperature registers a room temperature, the trigger detectors the simulated trigger inputs
+// against the head's trigger DACs), its APP, FPGA and CAL flashes too (erased = 0xFF,
 // programming clears bits), with the bounds and alignment errors of the real ones. A head is found only for
 // simulation: the setting E7760X_SIM_HEAD ("hwId.hwRev", default 233.1) names it.
 using System;
@@ -30,12 +31,25 @@ namespace Keysight.ObtPhysics.NG.E7760x
         public const uint REG_TEMP_TX = 0x00C;
         public const uint REG_TEMP_RX = 0x010;
         public const uint REG_MODEM_RSSI = 0x014;
+        public const uint REG_TRIG_DET = 0x030;         // bit 0: ASK input seen above its DAC, bit 1: seen below
+        public const uint REG_STATUS_ALL_233 = 0x10C;   // M1740A FSK detectors (FSK_STATUS bits)
         public const uint REGISTER_SPACE = 0x1000;
 
         /// <summary>
         /// Temperature the head's sensors read, in 0.1 degC.
         /// </summary>
         public const uint ROOM_TEMPERATURE = 250;
+
+        /// <summary>
+        /// The simulated trigger inputs idle at mid-scale with a noise band of 0x80 codes: a DAC at or below
+        /// TRIGGER_NOISE_LOW sees the input always above it, one at or above TRIGGER_NOISE_HIGH always below it.
+        /// </summary>
+        public const ushort TRIGGER_NOISE_LOW = 0x8000 - 0x40;
+        public const ushort TRIGGER_NOISE_HIGH = 0x8000 + 0x40;
+
+        // M1740A STATUS_ALL: FSK1 and FSK2 switched (toggled) bits, and their current levels
+        private static readonly uint[] FSK_SWITCHED = { 0x300, 0xC0 };
+        private static readonly uint[] FSK_LEVEL = { 0x08000000, 0x04000000 };
 
         private const uint TRANSFER_PAGES = 4;
 
@@ -169,7 +183,17 @@ namespace Keysight.ObtPhysics.NG.E7760x
                     case REG_TEMP_MCU:
                     case REG_TEMP_TX:
                     case REG_TEMP_RX: value = ROOM_TEMPERATURE; break;
+                    case REG_TRIG_DET: value = TriggerSeen(AskDacRegister()); break;
                     default: m_registers.TryGetValue(offset, out value); break;
+                }
+                if (offset == REG_STATUS_ALL_233 && hwId == 233)
+                {
+                    for (int fsk = 0; fsk < 2; fsk++)
+                    {
+                        uint seen = TriggerSeen(0x140 + 4 * (uint)fsk);
+                        value &= ~(FSK_SWITCHED[fsk] | FSK_LEVEL[fsk]);
+                        value |= (seen == 3 ? FSK_SWITCHED[fsk] : 0) | (seen == 1 ? FSK_LEVEL[fsk] : 0);
+                    }
                 }
                 value &= SizeMask(size);
                 return 0;
@@ -306,10 +330,29 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 {
                     return ERR_ARGUMENT;
                 }
-                lowDac = 0x8000 - 0x40;
-                highDac = 0x8000 + 0x40;
+                lowDac = TRIGGER_NOISE_LOW;
+                highDac = TRIGGER_NOISE_HIGH;
                 return 0;
             }
+        }
+
+        /// <summary>
+        /// The register of the ASK trigger DAC in the head's latch map (TRIG_DAC_VAL_A, TRIG_DAC_NORM on older heads).
+        /// </summary>
+        private uint AskDacRegister()
+        {
+            return hwId == 233 ? 0x138u : hwId == 213 ? 0x118u : 0x11Cu;
+        }
+
+        /// <summary>
+        /// What a trigger detector has seen of its input against the DAC of that register: 1 above, 2 below, 3 both.
+        /// </summary>
+        private uint TriggerSeen(uint dacRegister)
+        {
+            uint dac;
+            m_registers.TryGetValue(dacRegister, out dac);
+            dac &= 0xFFFF;
+            return dac <= TRIGGER_NOISE_LOW ? 1u : dac >= TRIGGER_NOISE_HIGH ? 2u : 3u;
         }
 
         private int CheckRegister(uint offset, uint size)

@@ -140,6 +140,11 @@ namespace Keysight.ObtPhysics.NG.Core.Chip
                 frac2 = 0;
                 frac1++;
             }
+            if (frac1 == (uint)MOD1)
+            {
+                frac1 = 0;
+                integer++;
+            }
 
             m_Registers[6] = (m_Registers[6] & ~(7u << 21) & ~R6_RFOUTA_ENABLE & ~R6_RFOUTB_DISABLE) | (dividerSelect << 21) | outputs;
             m_Registers[4] &= ~R4_POWER_DOWN;
