@@ -32,7 +32,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         public const uint REG_TEMP_RX = 0x010;
         public const uint REG_MODEM_RSSI = 0x014;
         public const uint REG_TRIG_DET = 0x030;         // bit 0: ASK input seen above its DAC, bit 1: seen below
-        public const uint REG_STATUS_ALL_233 = 0x10C;   // M1740A FSK detectors (FSK_STATUS bits)
+        public const uint REG_STATUS_ALL_233 = 0x10C;   // M1740A: holds the FSK1 and FSK2 detectors
         public const uint REGISTER_SPACE = 0x1000;
 
         /// <summary>
@@ -44,8 +44,8 @@ namespace Keysight.ObtPhysics.NG.E7760x
         /// The simulated trigger inputs idle at mid-scale with a noise band of 0x80 codes: a DAC at or below
         /// TRIGGER_NOISE_LOW sees the input always above it, one at or above TRIGGER_NOISE_HIGH always below it.
         /// </summary>
-        public const ushort TRIGGER_NOISE_LOW = 0x8000 - 0x40;
-        public const ushort TRIGGER_NOISE_HIGH = 0x8000 + 0x40;
+        private const ushort TRIGGER_NOISE_LOW = 0x8000 - 0x40;
+        private const ushort TRIGGER_NOISE_HIGH = 0x8000 + 0x40;
 
         // M1740A STATUS_ALL: FSK1 and FSK2 switched (toggled) bits, and their current levels
         private static readonly uint[] FSK_SWITCHED = { 0x300, 0xC0 };
@@ -190,7 +190,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 {
                     for (int fsk = 0; fsk < 2; fsk++)
                     {
-                        uint seen = TriggerSeen(0x140 + 4 * (uint)fsk);
+                        uint seen = TriggerSeen(0x140 + 4 * (uint)fsk);    // TRIG_DAC_VAL_C, TRIG_DAC_VAL_D
                         value &= ~(FSK_SWITCHED[fsk] | FSK_LEVEL[fsk]);
                         value |= (seen == 3 ? FSK_SWITCHED[fsk] : 0) | (seen == 1 ? FSK_LEVEL[fsk] : 0);
                     }

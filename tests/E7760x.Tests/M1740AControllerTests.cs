@@ -197,7 +197,7 @@ namespace E7760x.Tests
         }
 
         [Fact]
-        public void SetAttenHoldsItsSwitchRegistersToTheEndAndWritesOnlyChangedOnes()
+        public void SetAttenClosesEveryGroupItDefersAndWritesOnlyTheChangedRegisters()
         {
             const uint X_TX1 = 0x114, GPIO1 = 0x1B8;
             m_head.SetAtten(TxHighOnPortA(10));
