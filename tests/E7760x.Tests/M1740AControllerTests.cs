@@ -312,7 +312,7 @@ namespace E7760x.Tests
             Assert.Equal(m_head.UsbDeviceInfoGUID, caps["ID"]);
             Assert.Equal((0, "M1740A", "US12345678", false), ((int)caps["LogicalId"], (string)caps["Model"], (string)caps["Serial"], (bool)caps["AlignmentNeededAtHotPlug"]));
 
-            Assert.Equal(("02.33.03.00", "02.33.03.01"), (m_head.GetFpgaVersion(), m_head.GetFpgaVersion(1)));
+            Assert.Equal(("02.33.03.00", "12.33.03.01"), (m_head.GetFpgaVersion(), m_head.GetFpgaVersion(1)));
             Assert.Throws<Exception>(() => m_head.GetFpgaVersion(2));
         }
 
