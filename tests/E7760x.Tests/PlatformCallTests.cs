@@ -58,6 +58,13 @@ namespace E7760x.Tests
             Assert.True(m_debug.ReadLatchLock(power, out locked) && !locked);
             Assert.Equal(0ul, latch.Value);
 
+            Assert.Contains("BD WRITE_LDOC", names);
+            Assert.True(m_debug.WriteLatch("BD WRITE_LDOC", 1));
+            string[] document = File.ReadAllLines(Path.Combine(m_sim.ConfigFolder, "LatchDocument.csv"));
+            Assert.Equal(names.Count + 1, document.Length);
+            Assert.Equal("Name,Device,Access,Size,Address,Bit,Width", document[0]);
+            Assert.Contains(document, line => line.StartsWith("\"" + power + "\","));
+
             Assert.Null(m_platform.GetLatch(none));
             Assert.False(m_debug.WriteLatch(none, 1));
             Assert.False(m_debug.ReadLatch(none, out _));

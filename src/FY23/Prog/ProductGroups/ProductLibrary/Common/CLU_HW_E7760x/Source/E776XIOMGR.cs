@@ -28,6 +28,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         public void Build(List<string> errList, HwSystemConfig config)
         {
             PhysicsTrace.Trace(TraceEventType.Information, "IOManager.Build");
+            BuildIOManagersBackDoorLatches(errList);
         }
 
 
