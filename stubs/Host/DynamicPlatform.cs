@@ -53,7 +53,7 @@ namespace Keysight.ObtPhysics
         UpdateFactoryCalData,
         UpdateOutputCalData,
         UpdateAllCalData,
-        Default = UpdateAllCalData,
+        Default = UpdateOutputCalData,
         PurgeDataAll = UpdateAllCalData,
         PurgeDataAlignment = UpdateAlignmentCalData,
         PurgeDataFactory = UpdateFactoryCalData,

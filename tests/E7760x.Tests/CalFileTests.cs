@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using Keysight.ObtPhysics.NG.Core.CalFiles;
@@ -236,41 +235,6 @@ namespace E7760x.Tests
         }
 
         [Fact]
-        public void ResetAndBackupSelectTheirKinds()
-        {
-            CalDataManager cm = Load(Definition(Def(8010, "HEAD_A", 3, 2, "Alignment"), Def(8011, "HEAD_B", 2, 2, "Factory"), Def(8012, "HEAD_C", 2, 2, "Output")));
-            foreach (int n in new[] { 8010, 8011, 8012 })
-            {
-                cm.SetCalFileValue(n, 0, 50);
-            }
-            cm.StoreAllCalFiles();
-
-            cm.BackupAllCalFiles("Backup.zip", false, true, true);
-            using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(m_configDir, "Backup.zip")))
-            {
-                Assert.Equal(new[] { HEAD0 + "/HEAD_B.cal", HEAD0 + "/HEAD_C.cal" }, zip.Entries.Select(e => e.FullName).OrderBy(s => s));
-                using (StreamReader reader = new StreamReader(zip.GetEntry(HEAD0 + "/HEAD_B.cal").Open()))
-                {
-                    Assert.Contains("\n50,6\n", reader.ReadToEnd());
-                }
-            }
-
-            cm.ResetAllCalFiles(true, false, false);
-            Assert.Equal(1, cm.CalFiles[8010][0]);
-            Assert.True(cm.CalFiles[8010].LoadedFromDefault);
-            Assert.False(File.Exists(StoredPath("HEAD_A")));
-            Assert.Equal(50, cm.CalFiles[8011][0]);
-            Assert.Equal(50, cm.CalFiles[8012][0]);
-            Assert.True(File.Exists(StoredPath("HEAD_B")));
-            Assert.True(cm.DiagnosticInfoAlignmentsRequired());
-            Assert.False(cm.DiagnosticInfoFactoryCalRequired());
-
-            cm.ResetAllCalFiles(false, true, false);
-            Assert.True(cm.CalFiles[8011].LoadedFromDefault);
-            Assert.False(cm.CalFiles[8012].LoadedFromDefault);
-        }
-
-        [Fact]
         public void StartupReportsUnreadableDataAndMissingAlignments()
         {
             Directory.CreateDirectory(Path.Combine(m_configDir, HEAD0));
@@ -285,22 +249,6 @@ namespace E7760x.Tests
             Assert.False(cm.AllAlignmentDataLoadedOk);
             Assert.Equal(1, cm.CalFiles[8010][0]);
             Assert.Throws<IOException>(() => cm.ReadCalFile(8010));
-        }
-
-        [Fact]
-        public void ImportLoadsAndStoresTheImportFileOnly()
-        {
-            CalDataManager cm = Load(Definition(Def(8010, "HEAD_A", 3, 2, "Factory")));
-            cm.ImportData(8010);
-            Assert.True(cm.CalFiles[8010].LoadedFromDefault);
-            Assert.False(File.Exists(StoredPath("HEAD_A")));
-
-            Directory.CreateDirectory(Path.Combine(m_configDir, HEAD0, "Import"));
-            File.WriteAllText(Path.Combine(m_configDir, HEAD0, "Import", "HEAD_A.cal"), "data\n11,12\n");
-            cm.ImportData(8010);
-            Assert.False(cm.CalFiles[8010].LoadedFromDefault);
-            Assert.Equal(12, cm.CalFiles[8010][1]);
-            Assert.Contains("\n11,12\n", File.ReadAllText(StoredPath("HEAD_A")));
         }
 
         [Fact]

@@ -103,6 +103,8 @@ namespace E7760x.Tests
             System.IO.File.WriteAllText(Path.Combine(import, "HEAD_UC_VVA_TEMPERATURE_COMPENSATION.cal"), "data\n-3\n");
             Manage(VVA, CalTableOp.Import);
             Directory.Delete(import, true);
+            IOException missing = Assert.Throws<IOException>(() => m_debug.ManageCalTable(VVA, CalTableOp.Import, out _));
+            Assert.StartsWith("CalFile 8023 HEAD_UC_VVA_TEMPERATURE_COMPENSATION not imported", missing.Message);
             Manage(VVA, CalTableOp.Load);
             Assert.Equal(-3, Value(VVA));
             Assert.Equal(0, Value(VVA, 1));
@@ -115,23 +117,24 @@ namespace E7760x.Tests
         }
 
         [Fact]
-        public void EachResetTypeResetsTheKindsItNamesAndPurgesTheirStoredData()
+        public void EachResetTypeDefaultsTheKindsItNamesAndPurgesTheirStoredDataOrKeepsIt()
         {
             // alignment (base box), factory (head flash), output (base box); defaults 0, 64000, 0
             int[] files = { TRIGGER_DAC, VVA, RCV_INDEX };
             double[] defaults = { 0, 64000, 0 };
-            var resets = new (Action Reset, bool[] Kinds)[]
+            bool[] none = { false, false, false }, alignment = { true, false, false }, factory = { false, true, true }, all = { true, true, true };
+            var resets = new (Action Reset, bool[] Kinds, bool Purge)[]
             {
-                (() => m_platform.ResetAllCalData(CalFileResetType.ReloadFilesOnly), new[] { false, false, false }),
-                (() => Manage(-5, CalTableOp.Default), new[] { false, false, false }),
-                (() => m_platform.ResetAllCalData(CalFileResetType.UpdateAlignmentCalData), new[] { true, true, false }),
-                (() => Manage(-2, CalTableOp.Default), new[] { true, true, false }),
-                (() => m_platform.ResetAllCalData(CalFileResetType.UpdateFactoryCalData), new[] { false, true, true }),
-                (() => Manage(-3, CalTableOp.Default), new[] { false, true, true }),
-                (() => m_platform.ResetAllCalData(CalFileResetType.UpdateOutputCalData), new[] { true, false, true }),
-                (() => m_platform.ResetAllCalData(CalFileResetType.UpdateAllCalData), new[] { true, true, true }),
-                (() => Manage(-1, CalTableOp.Default), new[] { true, true, true }),
-                (() => Manage(-4, CalTableOp.Default), new[] { true, true, true }),
+                (() => m_platform.ResetAllCalData(CalFileResetType.ReloadFilesOnly), none, false),
+                (() => Manage(-5, CalTableOp.Default), none, false),
+                (() => m_platform.ResetAllCalData(CalFileResetType.UpdateAlignmentCalData), alignment, true),
+                (() => Manage(-2, CalTableOp.Default), alignment, true),
+                (() => m_platform.ResetAllCalData(CalFileResetType.UpdateFactoryCalData), factory, true),
+                (() => Manage(-3, CalTableOp.Default), factory, true),
+                (() => m_platform.ResetAllCalData(CalFileResetType.UpdateOutputCalData), all, false),
+                (() => Manage(-1, CalTableOp.Default), all, false),
+                (() => m_platform.ResetAllCalData(CalFileResetType.UpdateAllCalData), all, true),
+                (() => Manage(-4, CalTableOp.Default), all, true),
             };
             for (int r = 0; r < resets.Length; r++)
             {
@@ -144,11 +147,11 @@ namespace E7760x.Tests
                 resets[r].Reset();
                 for (int f = 0; f < files.Length; f++)
                 {
-                    bool reset = resets[r].Kinds[f];
-                    bool reloadOnly = resets[r].Kinds.All(k => !k);
-                    Assert.True((reset ? defaults[f] : reloadOnly ? 11 : 22) == Value(files[f]), "reset " + r + ", file " + files[f]);
+                    bool reset = resets[r].Kinds[f], purged = reset && resets[r].Purge;
+                    Assert.True((reset ? defaults[f] : resets[r].Kinds == none ? 11 : 22) == Value(files[f]), "reset " + r + ", file " + files[f]);
                     m_platform.ReadCalFile(files[f]);
-                    Assert.Equal(reset, File(files[f]).LoadedFromDefault);
+                    Assert.True((purged ? defaults[f] : 11) == Value(files[f]), "reset " + r + ", reloaded file " + files[f]);
+                    Assert.Equal(purged, File(files[f]).LoadedFromDefault);
                 }
             }
             Assert.Throws<ArgumentException>(() => m_platform.ResetAllCalData((CalFileResetType)99));

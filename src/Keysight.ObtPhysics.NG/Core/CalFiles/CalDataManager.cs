@@ -132,14 +132,15 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
         }
 
         /// <summary>
-        /// Loads the default data of every file of the selected kinds and purges their stored data.
+        /// Loads the default data of the alignment files and/or the factory ("OF": factory and output) files;
+        /// with purge, also erases their stored data.
         /// </summary>
-        public void ResetAllCalFiles(bool alignment, bool factory, bool output)
+        public void ResetAllCalFiles(bool alignment, bool purge, bool factory)
         {
             StringBuilder log = new StringBuilder();
-            foreach (CalFile file in SelectKinds(alignment, factory, output))
+            foreach (CalFile file in SelectKinds(alignment, factory, factory))
             {
-                file.ResetCalFile(true, log);
+                file.ResetCalFile(purge, log);
             }
             TraceLog(log);
         }
@@ -163,15 +164,14 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
         }
 
         /// <summary>
-        /// Loads the file's import data and stores it.
+        /// Loads the file's import data and stores it; throws when the import data cannot be read.
         /// </summary>
         public void ImportData(int fileN)
         {
             CalFile file = GetFile(fileN);
             if (file.Load(false, true, false, true) == LoadSuccess.FileLoadFailed)
             {
-                PhysicsTrace.Trace(TraceEventType.Error, string.Format("CalFile {0} {1} not imported: {2}", file.FileNumber, file.FileName, file.LoadError));
-                return;
+                throw new IOException(string.Format("CalFile {0} {1} not imported: {2}", file.FileNumber, file.FileName, file.LoadError));
             }
             file.Update();
         }
