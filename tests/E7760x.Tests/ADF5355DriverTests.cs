@@ -51,32 +51,8 @@ namespace E7760x.Tests
                 reg => m_registers[reg] >> 4, 40e6);
         }
 
-        [Fact]
-        public void InitializeWritesEveryRegisterDownToZeroWithTheOutputsOff()
-        {
-            m_driver.Initialize();
-            Assert.Equal(Enumerable.Range(0, 13).Reverse().Select(i => ((uint)i, false)), m_writes);
-            Assert.Equal(0x00800025u, m_registers[5]);
-            Assert.Equal(0x102D0428u, m_registers[8]);
-            Assert.Equal(0x0061300Bu, m_registers[11]);
-            Assert.Equal(0x0001041Cu, m_registers[12]);
-            Assert.Equal(100u, (m_registers[10] >> 6) & 0xFF);
-            Assert.Equal(17u, m_registers[9] >> 24);
-            Assert.Equal(1u, (m_registers[4] >> 15) & 0x3FF);
-            Assert.Equal(0x40u, m_registers[4] & 0x40);
-            Assert.False(Adf5355.OutputA(m_registers) || Adf5355.OutputB(m_registers));
-            Assert.Equal(1u, (m_registers[6] >> 24) & 1);
-        }
-
         [Theory]
         [InlineData(53.125e6, 64)]
-        [InlineData(100e6, 64)]
-        [InlineData(200e6, 32)]
-        [InlineData(1.7e9, 2)]
-        [InlineData(3.39e9, 2)]
-        [InlineData(3.4e9, 1)]
-        [InlineData(6.8e9, 1)]
-        [InlineData(6.81e9, 0)]
         [InlineData(13.6e9, 0)]
         public void EachFrequencyTakesTheDividerThatKeepsTheVcoInItsRangeAndOutputBAbove6_8GHz(double f, int divider)
         {

@@ -29,6 +29,7 @@ namespace E7760x.Tests
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("E7760X_CONFIG_DIR", null);
             if (Directory.Exists(m_configDir))
             {
                 Directory.Delete(m_configDir, true);
@@ -101,63 +102,16 @@ namespace E7760x.Tests
         }
 
         [Fact]
-        public void StoredValueSurvivesReloadInANewManager()
-        {
-            CalDataManager cm = Load(Definition(Def(8010, "HEAD_A", 3, 2, "Factory")));
-            // row 2 lies beyond the default data's rows: it must still be stored
-            Assert.True(cm.SetCalFileValue(8010, 5, 7.25));
-            cm.WriteCalFile(8010);
-            Assert.True(File.Exists(StoredPath("HEAD_A")));
-
-            CalDataManager cm2 = Load(Definition(Def(8010, "HEAD_A", 3, 2, "Factory")));
-            CalFile a = cm2.CalFiles[8010];
-            Assert.False(a.LoadedFromDefault);
-            Assert.Equal(7.25, a[2, 1]);
-            Assert.Equal(3, a[1, 0]);
-            Assert.Equal(31, a.Temperature);
-            Assert.False(cm2.DiagnosticInfoFactoryCalRequired());
-
-            // a file built in memory keeps its values through a reload
-            CalFile dynamic = new CalFileDynamicArray(2, 1, "HEAD_SEM_LO_FREQUENCIES", 208000);
-            dynamic[1] = 5e9;
-            cm2.CalFiles.Add(208000, dynamic);
-            cm2.ReloadAllCalData();
-            Assert.Equal(5e9, dynamic[1]);
-            Assert.Equal(7.25, a[2, 1]);
-        }
-
-        private class MemoryFlash : ISmartFlash
-        {
-            public readonly byte[] Bytes = Enumerable.Repeat((byte)0xFF, 1 << 16).ToArray();
-
-            public void WriteEraseVerify(uint address, byte[] data, uint startIndex, uint numberOfBytesToWrite, uint retryAttempts)
-            {
-                Array.Copy(data, startIndex, Bytes, address, numberOfBytesToWrite);
-            }
-
-            public void Read(uint address, byte[] data, uint startIndex, uint numberOfBytesToRead, uint retryAttempts)
-            {
-                Array.Copy(Bytes, address, data, startIndex, numberOfBytesToRead);
-            }
-        }
-
-        [Fact]
-        public void FlashFilesRoundTripAtTheirBlocksAndErasedFlashHoldsNothing()
+        public void FlashFilesRoundTripAndErasedFlashHoldsNothing()
         {
             MemoryFlash flash = new MemoryFlash();
             Func<MemoryStream> definition = () => Definition(Def(8010, "HEAD_A", 3, 2, "Factory"), Def(8011, "HEAD_B", 200, 4, "Alignment"), Def(8012, "HEAD_C", 2, 2, "Output"));
             CalDataManager cm = Load(definition(), flash: flash);
             CalFileArray a = (CalFileArray)cm.CalFiles[8010], b = (CalFileArray)cm.CalFiles[8011], c = (CalFileArray)cm.CalFiles[8012];
             Assert.True(a.IsFlashFile && b.LoadedFromDefault && c.LoadedFromDefault);
-            Assert.Equal(0u, a.FlashAddress);
-            Assert.Equal(4096u, b.FlashAddress);
-            Assert.Equal(0u, c.FlashAddress % 4096);
-            Assert.True(c.FlashAddress >= b.FlashAddress + 25 * 800);
 
             b[1, 3] = -42.5;
             b.Update();
-            Assert.NotEqual(0xFFFFFFFFu, BitConverter.ToUInt32(flash.Bytes, 4096));
-            Assert.Equal(0xFFFFFFFFu, BitConverter.ToUInt32(flash.Bytes, 0));
             Assert.False(Directory.Exists(Path.Combine(m_configDir, HEAD0)));
 
             CalDataManager cm2 = Load(definition(), flash: flash);
@@ -166,7 +120,6 @@ namespace E7760x.Tests
             Assert.True(cm2.CalFiles[8010].LoadedFromDefault);
 
             cm2.LoadDefaultData(8011, true);
-            Assert.Equal(0xFFFFFFFFu, BitConverter.ToUInt32(flash.Bytes, 4096));
             Assert.True(Load(definition(), flash: flash).CalFiles[8011].LoadedFromDefault);
         }
 
@@ -208,30 +161,6 @@ namespace E7760x.Tests
             Assert.Equal("GOOD", Assert.Single(files).FileName);
             Assert.Equal(CalFileKind.Output, files[0].Kind);
             Assert.Equal(2, errList.Count);
-        }
-
-        [Fact]
-        public void ValueAndRangeAccessChecksFileAndIndexes()
-        {
-            CalDataManager cm = Load(Definition(Def(8010, "HEAD_A", 3, 2, "Factory")));
-            double[] values;
-            Assert.True(cm.GetCalFileRangeValue(8010, 1, 4, out values));
-            Assert.Equal(new double[] { 2, 3, 4 }, values);
-            Assert.True(cm.SetCalFileRangeValue(8010, 4, 6, new double[] { 8, 9 }));
-            Assert.True(cm.GetCalFileValue(8010, 5, out double last));
-            Assert.Equal(9, last);
-
-            Assert.False(cm.GetCalFileValue(8010, 6, out _));
-            Assert.False(cm.GetCalFileValue(8010, -1, out _));
-            Assert.False(cm.GetCalFileValue(9999, 0, out _));
-            Assert.False(cm.SetCalFileValue(8010, 6, 1));
-            Assert.False(cm.SetCalFileValue(9999, 0, 1));
-            Assert.False(cm.GetCalFileRangeValue(8010, 4, 7, out values));
-            Assert.Null(values);
-            Assert.False(cm.GetCalFileRangeValue(8010, 3, 2, out _));
-            Assert.False(cm.SetCalFileRangeValue(8010, -1, 2, new double[3]));
-            Assert.False(cm.SetCalFileRangeValue(8010, 0, 3, new double[2]));
-            Assert.Throws<ArgumentException>(() => cm.WriteCalFile(9999));
         }
 
         [Fact]

@@ -16,24 +16,37 @@ using Xunit;
 namespace E7760x.Tests
 {
     /// <summary>
+    /// A head's CAL flash in memory, erased at the start.
+    /// </summary>
+    internal class MemoryFlash : ISmartFlash
+    {
+        private readonly byte[] m_bytes = Enumerable.Repeat((byte)0xFF, 1 << 20).ToArray();
+
+        public void WriteEraseVerify(uint address, byte[] data, uint startIndex, uint numberOfBytesToWrite, uint retryAttempts)
+        {
+            Array.Copy(data, startIndex, m_bytes, address, numberOfBytesToWrite);
+        }
+
+        public void Read(uint address, byte[] data, uint startIndex, uint numberOfBytesToRead, uint retryAttempts)
+        {
+            Array.Copy(m_bytes, address, data, startIndex, numberOfBytesToRead);
+        }
+    }
+
+    /// <summary>
     /// The heads' trigger DAC file, cal-file definitions of a head at LogicalId 1 and the cable-loss redirects.
     /// </summary>
-    public class HeadCalDataTests
+    public class HeadCalDataTests : IDisposable
     {
         private static readonly Assembly Plugin = typeof(RhCompensator).Assembly;
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "e7760x-headcal-" + Guid.NewGuid().ToString("N"));
 
-        private class MemoryFlash : ISmartFlash
+        public void Dispose()
         {
-            private readonly byte[] m_bytes = Enumerable.Repeat((byte)0xFF, 1 << 20).ToArray();
-
-            public void WriteEraseVerify(uint address, byte[] data, uint startIndex, uint numberOfBytesToWrite, uint retryAttempts)
+            Environment.SetEnvironmentVariable("E7760X_CONFIG_DIR", null);
+            if (Directory.Exists(m_folder))
             {
-                Array.Copy(data, startIndex, m_bytes, address, numberOfBytesToWrite);
-            }
-
-            public void Read(uint address, byte[] data, uint startIndex, uint numberOfBytesToRead, uint retryAttempts)
-            {
-                Array.Copy(m_bytes, address, data, startIndex, numberOfBytesToRead);
+                Directory.Delete(m_folder, true);
             }
         }
 
@@ -48,9 +61,9 @@ namespace E7760x.Tests
             }
         }
 
-        private static CalDataManager NewManager(string folder)
+        private CalDataManager NewManager()
         {
-            Environment.SetEnvironmentVariable("E7760X_CONFIG_DIR", folder);
+            Environment.SetEnvironmentVariable("E7760X_CONFIG_DIR", m_folder);
             return new CalDataManager(Plugin);
         }
 
@@ -87,8 +100,7 @@ namespace E7760x.Tests
         [InlineData(213, "RH213", "CalFilesHead213", "CalFilesHeadNoFlash213", 4, 24.5e9)]
         public void DefinitionsGiveTheReadersOfAHeadAtLogicalIdOneTheirFilesAt200On(int hwId, string defaultsFolder, string flashSet, string otherSet, int channels, double rfMin)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "e7760x-headdefs-" + Guid.NewGuid().ToString("N"));
-            CalDataManager cm = NewManager(folder);
+            CalDataManager cm = NewManager();
             CalFileDefaultStream defaults = new CalFileDefaultStream(Plugin, "Keysight.ObtPhysics.NG.DefaultData.");
             defaults.SetPrimarySubDirectory(defaultsFolder);
             List<string> errors = new List<string>();
@@ -118,13 +130,12 @@ namespace E7760x.Tests
             Assert.Equal((channels, rfMin), (data.SourceChannels, channel.RfMinFrequency));
             Assert.Equal(42u, data.QueryTriggerDac(RhTrigDacType.TrigDacAsk));
             Assert.True(cm.CalFiles.ContainsKey(208200));
-            Environment.SetEnvironmentVariable("E7760X_CONFIG_DIR", null);
         }
 
         [Fact]
         public void CableLossRedirectsTakeTheHeadFromTheColumnAndItsTableByHwId()
         {
-            CalDataManager cm = NewManager(Path.Combine(Path.GetTempPath(), "e7760x-redirect-" + Guid.NewGuid().ToString("N")));
+            CalDataManager cm = NewManager();
             List<string> errors = new List<string>();
             CalFileDefaultStream defaults = new CalFileDefaultStream(Plugin, "Keysight.ObtPhysics.NG.DefaultData.");
             cm.AddFilesToCalManager(Create(cm, "CalFilesHeadNoFlash213", defaults, 0, false, errors), errors);
@@ -149,7 +160,6 @@ namespace E7760x.Tests
             Assert.Equal(0, uc.GetValue(30 * heads + 1));
             uc.SetValue(30 * heads, 9);
             Assert.Equal(9, cm.CalFiles[8181][30]);
-            Environment.SetEnvironmentVariable("E7760X_CONFIG_DIR", null);
         }
     }
 }

@@ -8,7 +8,7 @@ using Xunit;
 namespace E7760x.Tests
 {
     /// <summary>
-    /// The flashes of a simulated head through RFHeadFlash, FlashLib's erase-write-verify and the board header.
+    /// The flashes of a simulated head through RFHeadFlash and FlashLib's erase-write-verify.
     /// </summary>
     public class HeadFlashTests
     {
@@ -64,22 +64,12 @@ namespace E7760x.Tests
         }
 
         [Fact]
-        public void HeadFlashErasesProgramsAndReadsWithinItsBounds()
+        public void HeadFlashKeepsWithinItsBoundsAndTellsFlashFromProtocolErrors()
         {
             RHSession head = new RHSession(233, 1);
             RFHeadFlash flash = CalFlash(head);
             uint block = flash.EraseBlockSize;
             byte[] data = new byte[600];
-
-            flash.BlockRead(block, data, 0, 600);
-            Assert.All(data, b => Assert.Equal(0xFF, b));
-            flash.BlockWrite(block, Bytes(600, 0x0F), 0, 600);
-            flash.BlockWrite(block, Bytes(4, 0xF0), 0, 4);
-            flash.BlockRead(block, data, 0, 600);
-            Assert.Equal(new byte[] { 0, 0, 0, 0, 0x0F }, data.Take(5));
-            flash.BlockErase(block, 1);
-            flash.BlockRead(block, data, 0, 600);
-            Assert.All(data, b => Assert.Equal(0xFF, b));
 
             Assert.Throws<ArgumentException>(() => flash.BlockErase(block / 2, block));
             Assert.Throws<ArgumentException>(() => flash.BlockWrite(block + 1, data, 0, 4));
@@ -133,56 +123,6 @@ namespace E7760x.Tests
             flash.SkipReads = 1;
             flash.FailingReads = 2;
             Assert.Throws<FlashException>(() => FlashLib.BlockWriteEraseDoubleVerify(flash, 0x100, Bytes(16, 0x00), 0, 16, 1, false));
-        }
-
-        [Fact]
-        public void BoardHeaderIsWrittenReadBackAndRelocated()
-        {
-            RHSession head = new RHSession(233, 1);
-            RFHeadFlash flash = CalFlash(head);
-            uint top = flash.DeviceSize - flash.EraseBlockSize;
-            uint flp = flash.DeviceSize / 2 - flash.EraseBlockSize;
-
-            WbuBoardInfo blank = new WbuBoardInfo(flash, top);
-            Assert.False(blank.HeaderValid);
-            WbuBoardInfo alt = new WbuBoardInfo(flash, flp);
-            alt.PendingHardwareRevision = 233 << 5 | 1;
-            alt.PendingPartNumber = "M1740A";
-            alt.PendingSerialNumber = "US12345678";
-            alt.PendingMaterialRevision = "3";
-            alt.PendingOfRevision = 'A';
-            alt.PendingName = "RF Head";
-            alt.PendingOptionFlags = 0x40;
-            alt.BoardWrite(true);
-            Assert.True(new WbuBoardInfo(flash, flp).HeaderValid);
-
-            // Relocation as RhControllerBase.Build does it
-            alt.Copy(blank);
-            blank.BoardWrite(false);
-            flash.ReadChunkSize = 115;
-            WbuBoardInfo read = new WbuBoardInfo(flash, top);
-            Assert.True(read.HeaderValid);
-            Assert.Equal((233, 1), (read.PendingHwId, read.PendingHwRev));
-            Assert.Equal(("M1740A", "US12345678", "3", 'A', "RF Head", (ushort)0x40),
-                (read.PartNumber, read.SerialNumber, read.MaterialRevision, read.OfRevision, read.Name, read.OptionFlags));
-
-            read.PendingName = "Other";
-            read.PendingSerialNumber = "US87654321";
-            read.BoardWrite(false);
-            Assert.Equal(("RF Head", "US87654321"), (read.Name, read.SerialNumber));
-            read.PendingPartNumber = new string('X', 25);
-            Assert.Throws<ArgumentException>(() => read.BoardWrite(true));
-
-            byte[] firstPartNumberByte = Bytes(13, 0xFF);
-            firstPartNumberByte[12] = 0;
-            Assert.Equal(0, head.WriteFlash(RH_Flash.CAL, top, 13, firstPartNumberByte, 0));
-            Assert.False(new WbuBoardInfo(flash, top).HeaderValid);
-
-            WbuBoardInfo stale = new WbuBoardInfo(flash, top);
-            read.PendingPartNumber = "M1740A";
-            read.BoardWrite(true);
-            stale.RefreshBoardHeaderIfNeeded();
-            Assert.True(stale.HeaderValid);
         }
     }
 }

@@ -82,29 +82,5 @@ namespace E7760x.Tests
             Xunit.Assert.Equal(0, c.im, 12);
             return 20 * Math.Log10(c.re);
         }
-
-        /// <summary>
-        /// The base-box cable-loss files 6231 (DC) and 7131 (UC), a column per head, reach head 0's own tables by row.
-        /// </summary>
-        public static void AssertCableLossRedirect(SimulatedPlatform sim, int dcTable, int ucTable)
-        {
-            int heads = HwSystemConfig.MAX_RH;
-            Xunit.Assert.True(sim.Platform.SetCalFileValue(6231, 3 * heads, -700));
-            Xunit.Assert.True(sim.Platform.SetCalFileValue(7131, 2 * heads, 1500));
-            try
-            {
-                Xunit.Assert.Equal(-700, File(sim, dcTable)[3]);
-                Xunit.Assert.Equal(1500, File(sim, ucTable)[2]);
-                Xunit.Assert.True(sim.Platform.GetCalFileValue(7131, 2 * heads, out double value));
-                Xunit.Assert.Equal(1500, value);
-                Xunit.Assert.True(sim.Platform.GetCalFileValue(7131, 2 * heads + 1, out value));
-                Xunit.Assert.Equal(0, value);
-            }
-            finally
-            {
-                File(sim, dcTable)[3] = 0;
-                File(sim, ucTable)[2] = 0;
-            }
-        }
     }
 }

@@ -27,10 +27,7 @@ namespace E7760x.Tests
             Assert.Equal("", AssemblyHeader.GetAssemblyHeader(info));
 
             AssemblyHeader.SetAssemblyHeader(info, "233,1,M1740A,US12345678,3,Bx,RF Head,x");
-            WbuBoardInfo read = new WbuBoardInfo(flash, top);
-            Assert.Equal((233 << 5 | 1, "M1740A", "US12345678", "3", 'B', "RF Head", 0),
-                ((int)read.HardwareRevision, read.PartNumber, read.SerialNumber, read.MaterialRevision, read.OfRevision, read.Name, (int)read.OptionFlags));
-            Assert.Equal("233,1,M1740A,US12345678,3,B,RF Head,0,0", AssemblyHeader.GetAssemblyHeader(read));
+            Assert.Equal("233,1,M1740A,US12345678,3,B,RF Head,0,0", AssemblyHeader.GetAssemblyHeader(new WbuBoardInfo(flash, top)));
 
             AssemblyHeader.SetAssemblyHeader(info, "2281,33,M1740A,US1,3,A,RF Head,65535");
             Assert.Equal("233,1,M1740A,US1,3,A,RF Head,65535,0", AssemblyHeader.GetAssemblyHeader(new WbuBoardInfo(flash, top)));

@@ -17,7 +17,7 @@ namespace E7760x.Tests
         }
 
         [Fact]
-        public void ModelsSelectTheirBoardsAndAnUnknownModelThrows()
+        public void ModelsSelectTheirBoardsAndAnUnknownTestModelThrows()
         {
             Assert.True(Start("E7760B").AddOnReference.Enabled);
             Assert.False(Start("E7760A").AddOnReference.Enabled);
@@ -29,7 +29,6 @@ namespace E7760x.Tests
             Assert.True(testLo.IsIOSimulation);
             Assert.Equal(HwSystemConfig.InstrumentModel.TESTHARNESS_HEADIF2, Start("TESTHEADIF2").Model);
 
-            Assert.Throws<NotImplementedException>(() => Start("E7760C"));
             Assert.Throws<NotImplementedException>(() => Start("TESTOTHER"));
         }
 

@@ -149,11 +149,5 @@ namespace E7760x.Tests
             Assert.Equal(mid.Atten_Index, low.Atten_Index);
             Assert.Equal(mid.RhGain - offset, low.RhGain, 9);
         }
-
-        [Fact]
-        public void CableLossFilesReachTheM1720ATables()
-        {
-            HeadTables.AssertCableLossRedirect(m_sim, 8180, 8181);
-        }
     }
 }

@@ -200,10 +200,29 @@ namespace E7760x.Tests
             }
         }
 
+        /// <summary>
+        /// The base-box cable-loss files 6231 (DC) and 7131 (UC), a column per head, reach head 0's own tables by row.
+        /// </summary>
         [Fact]
         public void CableLossFilesReachTheM1740ATables()
         {
-            HeadTables.AssertCableLossRedirect(m_sim, 8190, 8191);
+            int heads = HwSystemConfig.MAX_RH;
+            Assert.True(m_sim.Platform.SetCalFileValue(6231, 3 * heads, -700));
+            Assert.True(m_sim.Platform.SetCalFileValue(7131, 2 * heads, 1500));
+            try
+            {
+                Assert.Equal(-700, T(8190)[3]);
+                Assert.Equal(1500, T(8191)[2]);
+                Assert.True(m_sim.Platform.GetCalFileValue(7131, 2 * heads, out double value));
+                Assert.Equal(1500, value);
+                Assert.True(m_sim.Platform.GetCalFileValue(7131, 2 * heads + 1, out value));
+                Assert.Equal(0, value);
+            }
+            finally
+            {
+                T(8190)[3] = 0;
+                T(8191)[2] = 0;
+            }
         }
     }
 }

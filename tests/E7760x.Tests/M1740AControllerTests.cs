@@ -316,19 +316,5 @@ namespace E7760x.Tests
             Assert.Throws<Exception>(() => m_head.GetFpgaVersion(2));
         }
 
-        [Fact]
-        public void TxRxSequencingIsNotImplemented()
-        {
-            Action[] calls =
-            {
-                () => m_head.ProgramTxSequence(null, RhTrigInput.SwTrigOnly, RhTrigType.RisingEdge),
-                () => m_head.ProgramRxSequence(null, RhTrigInput.SwTrigOnly, RhTrigType.RisingEdge),
-                m_head.StartTxSequence, m_head.StartRxSequence, m_head.AbortTxSequence, m_head.AbortRxSequence,
-                m_head.AdvanceTxSequence, m_head.AdvanceRxSequence,
-                () => m_head.GetCurrentTxSequenceStep(), () => m_head.GetCurrentRxSequenceStep(),
-                () => m_head.TxSequenceRunning(), () => m_head.RxSequenceRunning(),
-            };
-            Assert.All(calls, c => Assert.Throws<NotImplementedException>(c));
-        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Diagnostics;
+using System.IO;
 using Agilent.Physics.Logging;
 using Agilent.SAPhysics.VersionInformation;
 using Keysight.ObtPhysics;
@@ -71,16 +72,24 @@ namespace E7760x.Tests
         }
 
         [Fact]
-        public void TraceLevelReachesTheTraceSelfTestsPassAndShutdownEndsTheIO()
+        public void TraceLevelFiltersTheTraceSelfTestsPassAndShutdownEndsTheIO()
         {
             using (SimulatedPlatform sim = new SimulatedPlatform("233.1"))
             {
                 PlatformE7760X platform = sim.Platform;
                 RHSession head = sim.Head.RemoteHeadSession;
                 SourceLevels level = PhysicsTrace.TraceLevel;
-                platform.SetTraceLevel(SourceLevels.Verbose);
-                Assert.Equal(SourceLevels.Verbose, PhysicsTrace.TraceLevel);
+                TextWriter error = Console.Error;
+                StringWriter trace = new StringWriter();
+                Console.SetError(trace);
+                foreach (SourceLevels set in new[] { SourceLevels.Information, SourceLevels.Warning })
+                {
+                    platform.SetTraceLevel(set);
+                    new ServerDebugSupport(platform).ManageCalTable(7165, CalTableOp.Load, out _);
+                }
+                Console.SetError(error);
                 platform.SetTraceLevel(level);
+                Assert.Single(trace.ToString().Split('\n'), line => line.Contains("Read CalFile 7165"));
                 Assert.True(platform.RunSelfTests(5, "report.html"));
 
                 Assert.Equal(0, head.ReadLatch(0x020, 4, out uint power));

@@ -21,6 +21,16 @@ namespace E7760x.Tests
         }
 
         [Fact]
+        public void AnUnknownModelIsReportedAndNothingIsBuilt()
+        {
+            using (SimulatedPlatform sim = new SimulatedPlatform("233.1", model: "E7760C"))
+            {
+                Assert.False(sim.Built);
+                Assert.StartsWith("BuildSystem.IOManager Failed", Assert.Single(sim.Errors));
+            }
+        }
+
+        [Fact]
         public void AnOlderHeadGetsItsControllerAndTheMissingCalFileSetIsReported()
         {
             using (SimulatedPlatform sim = new SimulatedPlatform("187.2"))

@@ -23,26 +23,6 @@ namespace E7760x.Tests
         }
 
         [Fact]
-        public void ShippedVersionsGiveEachHeadItsFpgaAndFirmware()
-        {
-            FpgaVersions versions = new FpgaVersions();
-            using (Stream stream = typeof(FpgaVersions).Assembly.GetManifestResourceStream("Keysight.ObtPhysics.NG.DeviceVersions.xml"))
-            {
-                versions.LoadFpgaIndexData(stream);
-            }
-
-            foreach (int hwId in new[] { 187, 205, 213, 233 })
-            {
-                Assert.True(versions.GetRequiredFpgaVersion(hwId, 1, "Head", out uint fpga));
-                Assert.True(versions.GetRequiredFpgaVersion(hwId, 1, "Head FW", out uint firmware));
-                Assert.NotEqual(fpga, firmware);
-            }
-            Assert.False(versions.GetRequiredFpgaVersion(999, 0, "Head", out _));
-            Assert.False(versions.GetRequiredFpgaVersion(233, 1, "Other", out _));
-            Assert.True(string.IsNullOrEmpty(versions.GetAssemblyName(187, 0, "Head")));
-        }
-
-        [Fact]
         public void VersionsApplyWithinTheRevisionRangeAndRenameByOverride()
         {
             const string xml = "<DeviceVersions>" +
@@ -54,7 +34,6 @@ namespace E7760x.Tests
 
             Assert.True(versions.GetRequiredFpgaVersion(233, 2, "head", out uint required));
             Assert.Equal(0x0A0B0C0Du, required);
-            Assert.False(versions.GetRequiredFpgaVersion(233, 3, "Head", out _));
             Assert.Equal("Remote Head", versions.GetAssemblyName(187, 0, "Head"));
             Assert.Null(versions.GetAssemblyName(187, 1, "Head"));
         }

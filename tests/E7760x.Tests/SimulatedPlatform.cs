@@ -8,18 +8,18 @@ using Keysight.ObtPhysics.NG.E7760x;
 namespace E7760x.Tests
 {
     /// <summary>
-    /// The platform as the physics server builds it (model E7760B, option SIM), with the simulated head that
+    /// The platform as the physics server builds it (option SIM, model E7760B unless named), with the simulated head that
     /// E7760X_SIM_HEAD names ("233.1", "213.0", ...), in a configuration folder of its own.
     /// </summary>
     public sealed class SimulatedPlatform : IDisposable
     {
-        public SimulatedPlatform(string head, string configFolder = null)
+        public SimulatedPlatform(string head, string configFolder = null, string model = "E7760B")
         {
             ConfigFolder = configFolder ?? Path.Combine(Path.GetTempPath(), "e7760x-platform-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("E7760X_CONFIG_DIR", ConfigFolder);
             Environment.SetEnvironmentVariable("E7760X_SIM_HEAD", head);
             Platform = new PlatformE7760X();
-            Built = Platform.BuildHardwarePlatform("", Errors, SourceLevels.Critical, new[] { "SIM" }, "E7760B");
+            Built = Platform.BuildHardwarePlatform("", Errors, SourceLevels.Critical, new[] { "SIM" }, model);
             if (Built)
             {
                 Platform.LateInit(Errors);
