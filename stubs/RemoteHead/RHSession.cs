@@ -18,7 +18,6 @@ namespace Keysight.ObtPhysics.NG.E7760x
         // Error codes
         public const int ERR_NOT_CONNECTED = 0x01;  // rebooted, not yet reconnected (GetStatus with reconnect)
         public const int ERR_ARGUMENT = 0x02;       // buffer, node or value out of range
-        public const uint ABUS_LAST_NODE = 127;     // analog test-bus nodes 0..127
         public const int ERR_REGISTER = 0x10;       // register offset outside the register space or not 4-aligned
         public const int ERR_REGISTER_SIZE = 0x11;  // access size not 1, 2 or 4 bytes
         public const int FLASH_ERR_RANGE = 0x20;    // beyond the end of the flash
@@ -41,6 +40,11 @@ namespace Keysight.ObtPhysics.NG.E7760x
         /// Temperature the head's sensors read, in 0.1 degC.
         /// </summary>
         public const uint ROOM_TEMPERATURE = 250;
+
+        /// <summary>
+        /// Last node of the analog test bus: nodes 0..127.
+        /// </summary>
+        public const uint ABUS_LAST_NODE = 127;
 
         /// <summary>
         /// The simulated trigger inputs idle at mid-scale with a noise band of 0x80 codes: a DAC at or below

@@ -276,7 +276,6 @@ namespace E7760x.Tests
         public class Target
         {
             public bool Flag { get; set; }
-            public RH_Flash Flash { get; set; }
         }
 
         [Fact]
@@ -305,9 +304,7 @@ namespace E7760x.Tests
             Assert.Equal(6u, helper.Value32);
             Target target = new Target();
             io.CreateBackDoorPropertyLatch("BD FLAG", "Flag", target, AccessType.ReadWrite).Set(1);
-            io.CreateBackDoorPropertyLatch("BD FLASH", "Flash", target, AccessType.ReadWrite).Set(2);
             Assert.True(target.Flag);
-            Assert.Equal(RH_Flash.CAL, target.Flash);
             Assert.Throws<ArgumentException>(() => io.CreateBackDoorPropertyLatch("BD NONE", "None", target, AccessType.R));
 
             DataLatchBool flag = io.CreateBackDoorDataLatchBool("BD BOOL", true);
@@ -324,7 +321,7 @@ namespace E7760x.Tests
 
             DataLatchBool again = io.CreateBackDoorDataLatchBool("BD BOOL", false);
             Assert.Same(again, io.GetLatch("BD BOOL"));
-            Assert.Equal(new[] { "BD RW", "BD W", "BD R", "BD OPT", "BD FLAG", "BD FLASH", "BD BOOL", "BD INT" }, io.GetSupportedLatchNames());
+            Assert.Equal(new[] { "BD RW", "BD W", "BD R", "BD OPT", "BD FLAG", "BD BOOL", "BD INT" }, io.GetSupportedLatchNames());
         }
     }
 }

@@ -120,7 +120,12 @@ namespace Keysight.ObtPhysics.NG.E7760x
         RxFbIn = 0x10,
         RxFbOut = 0x20,
         All = TxFbIn | TxFbOut | TxOut_A | TxOut_B | RxFbIn | RxFbOut,
-        TxX = TxOut_A, TxY = TxOut_B, FilterTx = TxFbOut, FilterRx = RxFbOut, FilterTx_RxOut = TxFbIn, FilterRx_TxOut = RxFbIn
+        TxX = TxOut_A,
+        TxY = TxOut_B,
+        FilterTx = TxFbOut,
+        FilterRx = RxFbOut,
+        FilterTx_RxOut = TxFbIn,
+        FilterRx_TxOut = RxFbIn
     };
 
     /// <summary>
@@ -130,7 +135,11 @@ namespace Keysight.ObtPhysics.NG.E7760x
         TrigDacAsk,
         TrigDacFsk1,
         TrigDacFsk2,
-        TRIGGER = TrigDacAsk, ASK = TrigDacAsk, AM_CAL_DAC_EN = TrigDacAsk, FSK_CAL_DAC_EN_FSK_1 = TrigDacFsk1, FSK_CAL_DAC_EN_FSK_2 = TrigDacFsk2
+        TRIGGER = TrigDacAsk,
+        ASK = TrigDacAsk,
+        AM_CAL_DAC_EN = TrigDacAsk,
+        FSK_CAL_DAC_EN_FSK_1 = TrigDacFsk1,
+        FSK_CAL_DAC_EN_FSK_2 = TrigDacFsk2
     };
 
     /// <summary>

@@ -38,7 +38,6 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
     public class CalFile
     {
         private double[] m_data = new double[0];
-        private DateTime m_creationDateTime;
         private bool m_loadedFromStore;
         private DateTime? m_storedStamp;
         private bool m_defaultFound;
@@ -51,16 +50,6 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
             FileName = fileName;
             FileNumber = fileNumber;
         }
-
-        /// <summary>
-        /// Raised when the file's data changed as a whole (load, clear, range set).
-        /// </summary>
-        public event EventHandler Changed;
-
-        /// <summary>
-        /// Raised when one value changed: index and new value.
-        /// </summary>
-        public event Action<int, double> ItemChanged;
 
         public string FileName { get; }
 
@@ -112,14 +101,6 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
         public CalFileKind Kind { get; internal set; }
 
         /// <summary>
-        /// When the data in memory was created or stored.
-        /// </summary>
-        public DateTime CreationDateTime
-        {
-            get { return m_creationDateTime; }
-        }
-
-        /// <summary>
         /// Why the last Load returned FileLoadFailed; null after a good load.
         /// </summary>
         internal string LoadError { get; private set; }
@@ -154,14 +135,13 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
             LoadedFromDefault = false;
             m_loadedFromStore = true;
             m_storedStamp = GetStoredStamp();
-            m_creationDateTime = DateTime.Now;
         }
 
         /// <summary>
         /// Loads the stored data, else the default data, else zeros.
         /// </summary>
         /// <param name="smartLoadFromCache">true to skip reading when memory already holds the unchanged stored data</param>
-        /// <param name="notify">true to raise Changed</param>
+        /// <param name="notify">not used (overrides and callers pass it)</param>
         /// <param name="loadDefault">true to load the default data whatever is stored</param>
         /// <param name="import">true to load the import data instead (memory is unchanged if there is none)</param>
         public virtual LoadSuccess Load(bool smartLoadFromCache, bool notify = true, bool loadDefault = false, bool import = false)
@@ -197,7 +177,6 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
                         LoadedFromDefault = false;
                         m_loadedFromStore = true;
                         m_storedStamp = stamp;
-                        m_creationDateTime = stamp.HasValue ? stamp.Value.ToLocalTime() : DateTime.Now;
                         result = LoadSuccess.FileLoadSuccess;
                     }
                 }
@@ -216,10 +195,6 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
             {
                 result = LoadSuccess.FileLoadFailed;
             }
-            if (notify)
-            {
-                DoNotify();
-            }
             return result;
         }
 
@@ -229,7 +204,6 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
         public virtual void ClearAll()
         {
             Array.Clear(m_data, 0, m_data.Length);
-            DoNotify();
         }
 
         public virtual double GetValue(int index)
@@ -287,7 +261,6 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
             {
                 ValidRowSize = row + 1;
             }
-            SendItemChanged(index, data);
         }
 
         /// <summary>
@@ -299,7 +272,6 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
             {
                 SetValue(i, value[i - startindex]);
             }
-            DoNotify();
         }
 
         /// <summary>
@@ -347,27 +319,25 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
             }
         }
 
+        /// <summary>
+        /// Does nothing; kept for the derived classes that call it (CalFileCableLossRedirect).
+        /// </summary>
         protected void SetCreationDateTime(DateTime time)
         {
-            m_creationDateTime = time;
         }
 
+        /// <summary>
+        /// Does nothing; kept for the derived classes that call it (CalFileCableLossRedirect).
+        /// </summary>
         protected void DoNotify()
         {
-            EventHandler handler = Changed;
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
         }
 
+        /// <summary>
+        /// Does nothing; kept for the derived classes that call it (CalFileCableLossRedirect).
+        /// </summary>
         protected void SendItemChanged(int index, double data)
         {
-            Action<int, double> handler = ItemChanged;
-            if (handler != null)
-            {
-                handler(index, data);
-            }
         }
 
         /// <summary>
@@ -456,7 +426,6 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
             }
             LoadedFromDefault = true;
             m_loadedFromStore = false;
-            m_creationDateTime = DateTime.Now;
             return ok;
         }
 

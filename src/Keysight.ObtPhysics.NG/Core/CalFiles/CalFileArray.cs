@@ -27,11 +27,6 @@ namespace Keysight.ObtPhysics.NG.Core.CalFiles
         private string m_primaryDirectory = "";
         private CalFileDefaultStream m_defaultStream;
 
-        public CalFileArray(string fileName, int fileNumber)
-            : base(fileName, fileNumber)
-        {
-        }
-
         /// <summary>
         /// A file of a definition, zero-filled until loaded.
         /// </summary>

@@ -41,7 +41,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO
     }
 
     /// <summary>
-    /// A back-door latch bound to a public property of an object (bool: 1 = true; numbers and enums by value).
+    /// A back-door latch bound to a public property of an object (bool: 1 = true; numbers by value).
     /// </summary>
     internal class PropertyLatch : Latch
     {
@@ -67,10 +67,6 @@ namespace Keysight.ObtPhysics.NG.Core.IO
             {
                 return flag ? 1UL : 0UL;
             }
-            if (value is ulong wide)
-            {
-                return wide;
-            }
             return unchecked((ulong)Convert.ToInt64(value));
         }
 
@@ -86,14 +82,6 @@ namespace Keysight.ObtPhysics.NG.Core.IO
             if (type == typeof(bool))
             {
                 converted = value != 0;
-            }
-            else if (type == typeof(ulong))
-            {
-                converted = value;
-            }
-            else if (type.IsEnum)
-            {
-                converted = Enum.ToObject(type, unchecked((long)value));
             }
             else
             {

@@ -24,10 +24,5 @@ namespace Keysight.ObtPhysics.NG.Core.IO
         }
 
         public ulong Value { get; private set; }
-
-        public override string ToString()
-        {
-            return "0x" + Value.ToString("X");
-        }
     }
 }

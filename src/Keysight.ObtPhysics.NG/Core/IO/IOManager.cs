@@ -40,7 +40,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO
         /// </summary>
         public virtual IBlockFlash CreateFlash(int hwid, int hwrev, int logicalID = 0, int flashIndex = 0)
         {
-            throw new NotSupportedException("No flash for hardware " + hwid + "." + hwrev);
+            throw new NotSupportedException();
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO
             PropertyInfo property = target.GetType().GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance);
             if (property == null || !property.CanRead)
             {
-                throw new ArgumentException(target.GetType().Name + " has no readable property " + propertyName, nameof(propertyName));
+                throw new ArgumentException(target.GetType().Name + " has no readable property " + propertyName, "propertyName");
             }
             Latch latch = new PropertyLatch(name, property, target, access);
             Add(latch, true);

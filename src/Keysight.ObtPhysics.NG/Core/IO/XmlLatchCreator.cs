@@ -75,7 +75,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO
     /// &lt;/Latches&gt;
     /// </code>
     /// Address: id (unique in the map), type (default: the root's), access and size (bits) optional; every other
-    /// attribute sets the type's property marked [XmlProperty(name)] (HexStringContainer, enum or number).
+    /// attribute sets the type's property marked [XmlProperty(name)] (a HexStringContainer).
     /// Latch: name (the instance's "_id" is appended), address (an id), bit (default 0), width (default 1),
     /// access (default: the address's).
     /// </summary>
@@ -197,21 +197,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO
             {
                 throw new FormatException(address.GetType().Name + " has no attribute " + name);
             }
-            Type type = property.PropertyType;
-            object value;
-            if (type == typeof(HexStringContainer))
-            {
-                value = new HexStringContainer(text);
-            }
-            else if (type.IsEnum)
-            {
-                value = Enum.Parse(type, text);
-            }
-            else
-            {
-                value = Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
-            }
-            property.SetValue(address, value);
+            property.SetValue(address, new HexStringContainer(text));
         }
 
         private static AccessType ParseAccess(string text)

@@ -486,6 +486,10 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
         /// <summary>
         /// DAC setting for an attenuation, limited to maxdB, from the file's attenuation column 1.
         /// </summary>
+        /// <param name="file">Cal table to use.</param>
+        /// <param name="attenSettingdB">Value to set for attenuation</param>
+        /// <param name="maxdB">maximum atten value</param>
+        /// <returns>An interpolated DAC value.</returns>
         public static int QueryHeadDacSetting(Keysight.ObtPhysics.NG.Core.CalFiles.CalFile file, double attenSettingdB, double maxdB)
         {
             return QueryHeadDacSetting(file, attenSettingdB, maxdB, DAC_SENS_ATTEN_COL);
@@ -494,6 +498,9 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
         /// <summary>
         /// Attenuation in dB of a DAC setting, from the file's attenuation column 1.
         /// </summary>
+        /// <param name="file">Cal file to use in lookup.</param>
+        /// <param name="dacSetting">Dac Offset to lookup</param>
+        /// <returns>Resulting attenuation value in dB.</returns>
         public static double QueryHeadDacAtten(Keysight.ObtPhysics.NG.Core.CalFiles.CalFile file, int dacSetting)
         {
             return QueryHeadDacAtten(file, dacSetting, 0, DAC_SENS_ATTEN_COL);

@@ -24,8 +24,12 @@ namespace Keysight.ObtPhysics.NG.Core.IO.Flash
                     flash.BlockRead(address, data, startIndex, numberOfBytesToRead);
                     return;
                 }
-                catch (Exception ex) when (ex is FlashException || ex is ProtocolException)
+                catch (Exception ex)
                 {
+                    if (!(ex is FlashException || ex is ProtocolException))
+                    {
+                        throw;
+                    }
                     last = ex;
                     PhysicsTrace.Trace(TraceEventType.Warning, string.Format("Flash read at 0x{0:X} failed: {1}", address, ex.Message));
                 }
@@ -96,8 +100,12 @@ namespace Keysight.ObtPhysics.NG.Core.IO.Flash
                     }
                     failure = "verify found other data";
                 }
-                catch (Exception ex) when (ex is FlashException || ex is ProtocolException)
+                catch (Exception ex)
                 {
+                    if (!(ex is FlashException || ex is ProtocolException))
+                    {
+                        throw;
+                    }
                     failure = ex.Message;
                 }
                 PhysicsTrace.Trace(TraceEventType.Warning, string.Format("Flash write of the block at 0x{0:X} failed: {1}", blockStart, failure));

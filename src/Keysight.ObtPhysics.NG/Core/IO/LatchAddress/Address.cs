@@ -1,5 +1,3 @@
-using System;
-
 namespace Keysight.ObtPhysics.NG.Core.IO.LatchAddress
 {
     /// <summary>
@@ -35,27 +33,14 @@ namespace Keysight.ObtPhysics.NG.Core.IO.LatchAddress
         }
 
         /// <summary>
-        /// Whether the register is reached at its alternate address; an address without one has none to use.
+        /// Whether the register is reached at its alternate address.
         /// </summary>
-        public virtual bool UseAlternateAddress
-        {
-            get { return false; }
-            set
-            {
-                if (value)
-                {
-                    throw new NotSupportedException(GetType().Name + " has no alternate address");
-                }
-            }
-        }
+        public abstract bool UseAlternateAddress { get; set; }
 
         /// <summary>
         /// The access of an address whose definition gives none.
         /// </summary>
-        public virtual AccessType DefaultAccess
-        {
-            get { return AccessType.RW; }
-        }
+        public abstract AccessType DefaultAccess { get; }
 
         protected abstract void vread(out byte rtrn);
         protected abstract void vread(out ushort rtrn);
@@ -67,20 +52,14 @@ namespace Keysight.ObtPhysics.NG.Core.IO.LatchAddress
         protected abstract void vwrite(ulong value);
 
         /// <summary>
-        /// A control function of the address (deferral, for addresses that defer); -1 when it has none.
+        /// A control function of the address (deferral, for addresses that defer).
         /// </summary>
-        public virtual int Ctrl(int function)
-        {
-            return -1;
-        }
+        public abstract int Ctrl(int function);
 
         /// <summary>
         /// The address's line of the latch document.
         /// </summary>
-        public virtual LatchInfoDocumentBuilder GetDumpInfo()
-        {
-            return new LatchInfoDocumentBuilder(GetType().Name, Access.ToString(), Size, 0, 0);
-        }
+        public abstract LatchInfoDocumentBuilder GetDumpInfo();
 
         /// <summary>
         /// Reads the register from the device, in its width.

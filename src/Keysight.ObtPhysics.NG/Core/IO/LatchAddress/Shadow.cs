@@ -16,7 +16,6 @@ namespace Keysight.ObtPhysics.NG.Core.IO.LatchAddress
         public uint u32
         {
             get { return (uint)u64; }
-            set { u64 = (u64 & 0xFFFFFFFF00000000UL) | value; }
         }
     }
 }
