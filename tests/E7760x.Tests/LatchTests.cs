@@ -281,7 +281,7 @@ namespace E7760x.Tests
         [Fact]
         public void BackDoorLatchesReachTheCode()
         {
-            IOManager io = new IOManager();
+            IOManager io = new IOManagerE776X();
             ulong stored = 0;
             int seenParam = 0;
             io.CreateBackDoorLatch("BD RW", p => stored + (ulong)p, (v, p) => { stored = v; seenParam = p; }, 7, AccessType.ReadWrite);

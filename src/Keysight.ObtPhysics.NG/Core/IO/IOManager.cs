@@ -13,7 +13,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO
     /// The registry of the instrument's latches, by name: latches of the devices' latch maps and back-door
     /// latches of the code. Platforms derive from it to build their devices' latches.
     /// </summary>
-    public class IOManager : IBackDoorLatchCreator
+    public abstract class IOManager : IBackDoorLatchCreator
     {
         /// <summary>
         /// File name of the latch document, written in the configuration folder.
@@ -38,10 +38,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO
         /// <summary>
         /// A flash of a device; a platform that has flashes provides them.
         /// </summary>
-        public virtual IBlockFlash CreateFlash(int hwid, int hwrev, int logicalID = 0, int flashIndex = 0)
-        {
-            throw new NotSupportedException();
-        }
+        public abstract IBlockFlash CreateFlash(int hwid, int hwrev, int logicalID = 0, int flashIndex = 0);
 
         /// <summary>
         /// The latch of that name; null when there is none.
