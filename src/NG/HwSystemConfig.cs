@@ -118,7 +118,8 @@ namespace Keysight.ObtPhysics.NG.E7760x
         {
             switch (hwid)
             {
-                case HWID_MAIN: return ASM_NAME_MAIN;
+                case HWID_MAIN:
+                case HWID_MAIN2: return ASM_NAME_MAIN;
                 case HWID_LO: return ASM_NAME_LO;
                 case HWID_LOX: return ASM_NAME_LOX;
                 case HWID_EXTERNAL_LO: return ASM_NAME_EXTLO;

@@ -1040,6 +1040,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
 			// Initialize channels after setting RF path (ADMV1013C will be at least (not all-)off in loss-less state, ensures protection from power)
 			int tryCountMax = 3, tryCount = 0;
+			bool initialized = false;
 			do
 			{
 				tryCount++;
@@ -1100,11 +1101,12 @@ namespace Keysight.ObtPhysics.NG.E7760x
 				// Done once the power-down and enable bits read back as written
 				if (m_LatchUcBgPdn.Value == 0 && m_LatchUcMixerIfEn.Value == 1)
 				{
+					initialized = true;
 					break;
 				}
 			} while (tryCount < tryCountMax);
 
-			if (tryCount >= tryCountMax)
+			if (!initialized)
 			{
 				PhysicsTrace.Trace(TraceEventType.Error, "Unable to initialize M1740A Upconverter after 3 tries");
 			}
@@ -1125,6 +1127,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
 			// Initialize RX channel
 			tryCount = 0;
+			initialized = false;
 			do
 			{
 				tryCount++;
@@ -1187,11 +1190,12 @@ namespace Keysight.ObtPhysics.NG.E7760x
 				// Done once the power-down and AGC mode bits read back as written
 				if (m_LatchDcBgPdn.Value == 0 && m_LatchDcAgcModeP1dbComp.Value == 3)
 				{
+					initialized = true;
 					break;
 				}
 			} while (tryCount < tryCountMax);
 
-			if (tryCount >= tryCountMax)
+			if (!initialized)
 			{
 				PhysicsTrace.Trace(TraceEventType.Error, "Unable to initialize M1740A Downconverter after 3 tries");
 			}
@@ -2480,7 +2484,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 		/// <param name="isEnabled">true if the PLL is enabled, false otherwise</param>
 		private void EnableCalibrationSource(bool isEnabled)
 		{
-			m_LatchCalPllCe.LazyWrite(1);
+			m_LatchCalPllCe.LazyWrite(isEnabled ? 1 : 0);
 		}
 
 		/// <summary>

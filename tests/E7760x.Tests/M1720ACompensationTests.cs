@@ -139,6 +139,10 @@ namespace E7760x.Tests
             RhDcCompensatorResult strong = HeadTables.Gain(m_sim, 24.6e9, 30);
             Assert.False(strong.HighPowerMode);
             Assert.True(strong.Atten_Index > HeadTables.Gain(m_sim, 24.6e9, 20).Atten_Index);
+            // beyond the last state's response the receiver keeps the last state
+            RhDcCompensatorResult beyond = HeadTables.Gain(m_sim, 24.6e9, 100);
+            Assert.Equal(T(8110).RowSize - 1, beyond.Atten_Index);
+            Assert.Equal(T(8110)[beyond.Atten_Index, 0] / 1e3, (double)((RhHwSettingsDouble)beyond.HwSettings).ATT7_5_dB.val);
 
             // -60 dBm lies beyond the attenuators: the -40 dBm state in low power mode, less the low power offset
             RhUcCompensatorResult mid = HeadTables.Output(m_sim, 24.6e9, -40);

@@ -121,6 +121,20 @@ namespace E7760x.Tests
             Assert.NotEqual(dcs[0].LoSettings.Power.Val, dcs[1].LoSettings.Power.Val);
             Assert.NotEqual(dcs[0].RhGain, dcs[1].RhGain);
             Assert.NotEqual(ucs[0].RhGain, ucs[1].RhGain);
+
+            // column 0 of the LO tables is the head's own LO attenuation
+            T(8192)[0, 0] = 3000;
+            T(8193)[0, 0] = 5000;
+            try
+            {
+                Assert.Equal(3, ((RhHwSettings_M1740A)HeadTables.Gain(m_sim, 24.6e9, -10).HwSettings).LO_RX_ATTEN.val);
+                Assert.Equal(5, ((RhHwSettings_M1740A)HeadTables.Output(m_sim, 24.6e9, -10).HwSettings).LO_TX_ATTEN.val);
+            }
+            finally
+            {
+                T(8192)[0, 0] = 0;
+                T(8193)[0, 0] = 0;
+            }
         }
 
         [Fact]
@@ -152,6 +166,50 @@ namespace E7760x.Tests
             foreach ((double offset, double row) in new[] { (0.1e9, 2.0), (-0.025e9, 2.5), (0, HeadTables.Row(T(8041), 0, 24.6e9)) })
             {
                 Assert.Equal(DcResponse(0, row, dc), HeadTables.FlatnessDb(m_sim, dc, offset), 9);
+            }
+        }
+
+        /// <summary>
+        /// The back-door ATT_MOD offset and the V6 sideband flag rebuild the head tables; flatness queries follow them.
+        /// </summary>
+        [Fact]
+        public void FlatnessFollowsTheTablesRebuiltByTheAttModOffsetAndSidebandLatches()
+        {
+            m_sim.Set("BD_ATT_MOD_OFFSET", 4);
+            try
+            {
+                RhUcCompensatorResult uc = HeadTables.Output(m_sim, 24.6e9, -10);
+                Assert.Equal(-uc.RhGain, HeadTables.FlatnessDb(m_sim, uc, 0), 9);
+            }
+            finally
+            {
+                m_sim.Set("BD_ATT_MOD_OFFSET", 0);
+            }
+
+            CalFile[] absolute = { T(8044), T(8048) };
+            foreach (CalFile file in absolute)
+            {
+                for (int i = 0; i < file.Size; i++)
+                {
+                    file[i] += 1000;
+                }
+            }
+            m_sim.Set("BD_ENABLE_V6_SIDEBANDS", 1);
+            try
+            {
+                RhDcCompensatorResult dc = HeadTables.Gain(m_sim, 24.6e9, -10);
+                Assert.Equal(-dc.RhGain, HeadTables.FlatnessDb(m_sim, dc, 0), 9);
+            }
+            finally
+            {
+                foreach (CalFile file in absolute)
+                {
+                    for (int i = 0; i < file.Size; i++)
+                    {
+                        file[i] -= 1000;
+                    }
+                }
+                m_sim.Set("BD_ENABLE_V6_SIDEBANDS", 0);
             }
         }
 

@@ -251,7 +251,7 @@ namespace E7760x.Tests
             m_head.SetCalibrationFrequency(0);
             Assert.Equal(0x400ul, m_sim.L("PLL_REG_6") & 0x440);
             Assert.Equal(0x40ul, m_sim.L("PLL_REG_4") & 0x40);
-            m_sim.AssertLatches("C_LO_RX_SW3 C_LO_RX_VCO_SW", 2, 0);
+            m_sim.AssertLatches("C_LO_RX_SW3 C_LO_RX_VCO_SW C_LO_RX_VCO_CE", 2, 0, 0);
         }
 
         [Fact]

@@ -1072,7 +1072,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         }
 
         /// <summary>
-        /// Chooses the least receiver attenuation that gives at least the desired response.
+        /// Chooses the least receiver attenuation that gives at least the desired response, else the last state.
         /// </summary>
         private bool QueryDCAttenState(AlignConstants.HeadChannels channel, double freqIndex,
              double tempChange, RhDcCompensatorResult dcResult, double desiredResponse, out double actualResponse)
@@ -1091,6 +1091,8 @@ namespace Keysight.ObtPhysics.NG.E7760x
                     break;
                 }
             }
+            // None reaches it: the last state, whose response is in value
+            attenState = Math.Min(attenState, ReceiverAttenStates((int)channel) - 1);
             if (ReceiverHighPowerModeConfig != RhPowerModeConfig.Off)
             {
                 isHighInputPower = desiredResponse < value;

@@ -838,28 +838,28 @@ namespace Keysight.ObtPhysics.NG.E7760x
         void SetRfAtten_7_1(bool isTxDac, double attenDb)
         {
             RhRfResponseCalDataSingle calData = GetCalData();
-            SetRfAtten(isTxDac, attenDb, m_LatchMmwDacValA, m_LatchMmwDacValB, calData.QueryUCDacSetting_Att7_1);
+            SetRfAtten(isTxDac, attenDb, m_LatchMmwDacValC, m_LatchMmwDacValD, calData.QueryUCDacSetting_Att7_1);
         }
 
         //7-1 is up converter going from integer dac value to dB
         double GetRfAtten_7_1(bool isTxDac)
         {
             RhRfResponseCalDataSingle calData = GetCalData();
-            return GetRfAtten(isTxDac, m_LatchMmwDacValA, m_LatchMmwDacValB, calData.QueryUCDacAtten_Att7_1);
+            return GetRfAtten(isTxDac, m_LatchMmwDacValC, m_LatchMmwDacValD, calData.QueryUCDacAtten_Att7_1);
         }
 
         //7-2 is down converter going from dB to integer dac value
         void SetRfAtten_7_2(bool isTxDac, double attenDb)
         {
             RhRfResponseCalDataSingle calData = GetCalData();
-            SetRfAtten(isTxDac, attenDb, m_LatchMmwDacValC, m_LatchMmwDacValD, calData.QueryDCDacSetting_Att7_2);
+            SetRfAtten(isTxDac, attenDb, m_LatchMmwDacValA, m_LatchMmwDacValB, calData.QueryDCDacSetting_Att7_2);
         }
 
         //7-2 is down converter going from integer dac value to dB
         double GetRfAtten_7_2(bool isTxDac)
         {
             RhRfResponseCalDataSingle calData = GetCalData();
-            return GetRfAtten(isTxDac, m_LatchMmwDacValC, m_LatchMmwDacValD, calData.QueryDCDacAtten_Att7_2);
+            return GetRfAtten(isTxDac, m_LatchMmwDacValA, m_LatchMmwDacValB, calData.QueryDCDacAtten_Att7_2);
         }
 
         RhRfResponseCalDataSingle GetCalData()

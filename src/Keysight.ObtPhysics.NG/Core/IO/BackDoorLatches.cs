@@ -67,6 +67,10 @@ namespace Keysight.ObtPhysics.NG.Core.IO
             {
                 return flag ? 1UL : 0UL;
             }
+            if (value is ulong wide)
+            {
+                return wide;
+            }
             return unchecked((ulong)Convert.ToInt64(value));
         }
 
@@ -82,6 +86,10 @@ namespace Keysight.ObtPhysics.NG.Core.IO
             if (type == typeof(bool))
             {
                 converted = value != 0;
+            }
+            else if (type == typeof(ulong))
+            {
+                converted = value;
             }
             else
             {

@@ -53,6 +53,7 @@ namespace Keysight.ObtPhysics.NG.E7760x {
                 ucSidebandSelection?.Load(true, true, m_useV6SidebandData, false);
                 dcSidebandSelection?.Load(true, true, m_useV6SidebandData, false);
                 RecalculateUCAttenCompensation();
+                GenerateFlatnessTable();
             }
         }
 
@@ -251,16 +252,6 @@ namespace Keysight.ObtPhysics.NG.E7760x {
             m_receiverAttenStates[1] = new int[m_receiverChannels];
 
             RecalculateUCAttenCompensation();
-
-            m_ucAttenAPathFlatness_Cal = new DcComplexFlatnessTable(m_sourceChannels, m_sourceAttenStates[0], ucFlatnessFreqIndex.RowSize);
-            m_ucAttenBPathFlatness_Cal = new DcComplexFlatnessTable(m_sourceChannels, m_sourceAttenStates[1], ucFlatnessFreqIndex.RowSize);
-            m_ucAmpAPathFlatness_Cal = new DcComplexFlatnessTable(m_sourceChannels, m_sourceAmpStates[0], ucFlatnessFreqIndex.RowSize);
-            m_ucAmpBPathFlatness_Cal = new DcComplexFlatnessTable(m_sourceChannels, m_sourceAmpStates[1], ucFlatnessFreqIndex.RowSize);
-
-            m_dcAttenAPathFlatness_Cal = new DcComplexFlatnessTable(m_receiverChannels, m_receiverAttenStates[0], dcFlatnessFreqIndex.RowSize);
-            m_dcAttenBPathFlatness_Cal = new DcComplexFlatnessTable(m_receiverChannels, m_receiverAttenStates[1], dcFlatnessFreqIndex.RowSize);
-            m_dcAmpAPathFlatness_Cal = new DcComplexFlatnessTable(m_receiverChannels, m_receiverAmpStates[0], dcFlatnessFreqIndex.RowSize);
-            m_dcAmpBPathFlatness_Cal = new DcComplexFlatnessTable(m_receiverChannels, m_receiverAmpStates[1], dcFlatnessFreqIndex.RowSize);
 
             GenerateFlatnessTable();
 
@@ -665,6 +656,17 @@ namespace Keysight.ObtPhysics.NG.E7760x {
             #endregion
 
             stopwatch.Start();
+
+            // Sized by the current state counts, which the ATT_MOD offset and the sideband data change
+            m_ucAttenAPathFlatness_Cal = new DcComplexFlatnessTable(m_sourceChannels, m_sourceAttenStates[0], ucFlatnessFreqIndex.RowSize);
+            m_ucAttenBPathFlatness_Cal = new DcComplexFlatnessTable(m_sourceChannels, m_sourceAttenStates[1], ucFlatnessFreqIndex.RowSize);
+            m_ucAmpAPathFlatness_Cal = new DcComplexFlatnessTable(m_sourceChannels, m_sourceAmpStates[0], ucFlatnessFreqIndex.RowSize);
+            m_ucAmpBPathFlatness_Cal = new DcComplexFlatnessTable(m_sourceChannels, m_sourceAmpStates[1], ucFlatnessFreqIndex.RowSize);
+
+            m_dcAttenAPathFlatness_Cal = new DcComplexFlatnessTable(m_receiverChannels, m_receiverAttenStates[0], dcFlatnessFreqIndex.RowSize);
+            m_dcAttenBPathFlatness_Cal = new DcComplexFlatnessTable(m_receiverChannels, m_receiverAttenStates[1], dcFlatnessFreqIndex.RowSize);
+            m_dcAmpAPathFlatness_Cal = new DcComplexFlatnessTable(m_receiverChannels, m_receiverAmpStates[0], dcFlatnessFreqIndex.RowSize);
+            m_dcAmpBPathFlatness_Cal = new DcComplexFlatnessTable(m_receiverChannels, m_receiverAmpStates[1], dcFlatnessFreqIndex.RowSize);
 
             // Do Receivers
             for (int i = 0; i < m_receiverChannels; i++) {

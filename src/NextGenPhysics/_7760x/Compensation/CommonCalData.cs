@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using Agilent.Physics.Logging;
 
@@ -457,14 +458,14 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
                             double re = flatnessTable[outerIdx, idx1, idx2].re;
                             double im = flatnessTable[outerIdx, idx1, idx2].im;
 
-                            sb.Append(string.Format("{0}", re));
+                            sb.Append(string.Format(CultureInfo.InvariantCulture, "{0}", re));
                             if (im < 0)
                             {
-                                sb.Append(string.Format("{0}i", im));
+                                sb.Append(string.Format(CultureInfo.InvariantCulture, "{0}i", im));
                             }
                             else
                             {
-                                sb.Append(string.Format("+{0}i", im));
+                                sb.Append(string.Format(CultureInfo.InvariantCulture, "+{0}i", im));
                             }
 
                             if (idx2 < N2 - 1)

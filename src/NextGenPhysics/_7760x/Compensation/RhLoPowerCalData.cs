@@ -58,7 +58,6 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
             bbLoMainAtten = GetPowerDb(file, (int)chanNum, 2);
             bbLoOutAtten = GetPowerDb(file, (int)chanNum, 3);
             bbLoAtten = bbLoMainAtten + bbLoOutAtten;
-            rhLoAtten = 0.0;
             return true;
         }
 

@@ -928,7 +928,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 {
                     double ifFreq = calData.GetIFFreq((HeadChannels)headChannel, converterType, rfFreq, loFreq);
                     double ifFreqIndex = calData.QueryFrequencyIndex_IFCableAlign(ifFreq);
-                    double ifCableLoss = calData.QueryCableLoss(HeadConverterType.UC, ifFreqIndex);
+                    double ifCableLoss = calData.QueryCableLoss(HeadConverterType.DC, ifFreqIndex);
 
                     Complex ifCableLossMagnitude = (Complex)(Math.Pow(10.0, ifCableLoss / 20.0));
 

@@ -1058,6 +1058,8 @@ namespace Keysight.ObtPhysics.NG.E7760x
                     break;
                 }
             }
+            // None reaches it: the last state, whose response is in value
+            attenState = Math.Min(attenState, ReceiverAttenStates((int)channel) - 1);
             if (ReceiverHighPowerModeConfig != RhPowerModeConfig.Off)
             {
                 isHighInputPower = desiredResponse < value;

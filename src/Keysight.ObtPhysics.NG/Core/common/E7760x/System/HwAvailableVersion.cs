@@ -98,6 +98,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             RefAo.Clear();
             ModDemod.Clear();
             HeadIF.Clear();
+            FilterAo.Clear();
 
             for (int i = 0; i < 4; i++)
             {

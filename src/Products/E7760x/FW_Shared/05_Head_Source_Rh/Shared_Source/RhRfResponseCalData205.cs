@@ -124,7 +124,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 {
                     CalFile attenFile = GetAttnSettingFile((AlignConstants.HeadChannels)i);
                     int k = CalFileChannel1DCTempComp.ValidColSize;
-                    while (attenFile[k - 1, 0] == 0.0) k--;
+                    while (k > 1 && attenFile[k - 1, 0] == 0.0) k--;
                     m_receiverAttenStates[i] = k;
                 }
             }

@@ -13,7 +13,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
     /// </summary>
     public class IOManagerE776X : IOManager
     {
-        private object headLock;
+        private object headLock = new object();
 
         public override void ShutDown()
         {

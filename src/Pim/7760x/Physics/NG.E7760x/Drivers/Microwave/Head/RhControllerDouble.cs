@@ -924,11 +924,15 @@ namespace Keysight.ObtPhysics.NG.E7760x
             {
                 m_LatchDacValC_Att7_3.LazyWrite(GetRfDac(ATT7_3_DAC.val));
             }
+            bool useTxAmp = UseTxAmpPath.isSet && UseTxAmpPath.val;
             if (UseTxAmpPath.isSet)
             {
                 var useTxAmpSelectionVal = UseTxAmpPath.val ? TX_AMP : TX_ATTEN;
-                var ATT7_4_Clamped = UseTxAmpPath.val ? GetRfDacMax() : ATT7_4_DAC.val; // When using TX amp we always want max att for ATT7_4. Clamp so we don't have any issues when going back to ATT7_4 path
                 setFastLatch(m_LatchFsPaSel, useTxAmpSelectionVal, m_txIndex);
+            }
+            if (useTxAmp || ATT7_4_DAC.isSet)
+            {
+                var ATT7_4_Clamped = useTxAmp ? GetRfDacMax() : ATT7_4_DAC.val; // When using TX amp we always want max att for ATT7_4. Clamp so we don't have any issues when going back to ATT7_4 path
                 m_LatchDacValA_Att7_4.LazyWrite(GetRfDac(ATT7_4_Clamped));
             }
             if (TxLowPowerMode.isSet)
