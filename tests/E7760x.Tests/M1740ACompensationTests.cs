@@ -186,14 +186,17 @@ namespace E7760x.Tests
                 m_sim.Set("BD_ATT_MOD_OFFSET", 0);
             }
 
-            CalFile[] absolute = { T(8044), T(8048) };
-            foreach (CalFile file in absolute)
+            void ShiftAbsoluteResponses(int milliDb)
             {
-                for (int i = 0; i < file.Size; i++)
+                foreach (CalFile file in new[] { T(8044), T(8048) })
                 {
-                    file[i] += 1000;
+                    for (int i = 0; i < file.Size; i++)
+                    {
+                        file[i] += milliDb;
+                    }
                 }
             }
+            ShiftAbsoluteResponses(1000);
             m_sim.Set("BD_ENABLE_V6_SIDEBANDS", 1);
             try
             {
@@ -202,13 +205,7 @@ namespace E7760x.Tests
             }
             finally
             {
-                foreach (CalFile file in absolute)
-                {
-                    for (int i = 0; i < file.Size; i++)
-                    {
-                        file[i] -= 1000;
-                    }
-                }
+                ShiftAbsoluteResponses(-1000);
                 m_sim.Set("BD_ENABLE_V6_SIDEBANDS", 0);
             }
         }
