@@ -232,7 +232,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 		private const int LATCH_CTRL_CLOSE_LAZY = 1;
 		private const int LATCH_CTRL_CLOSE_WRITE = 2;
 
-		private Sp4tSwitch m_isEngineeringSample;
+		private Sp4tSwitch m_remappedSp4tSwitches;
 		private bool m_fpgaSupportsMapping;
 		private bool m_useUcVvaTempComp;
 		private bool m_enableV6SidebandData = false;
@@ -798,8 +798,8 @@ namespace Keysight.ObtPhysics.NG.E7760x
 			m_IOManager.CreateBackDoorLatch("RH BD_SP4T_HW_CONFIG" + LogicalIdPostfix, delegate (int i) { if (!m_fpgaSupportsMapping) { return 0; }; byte val; m_LatchSp4tConfig.Read(out val); return (ulong)val; },
 												  delegate (ulong val, int i) { configureSp4tSwitches(); },
 												  0, LatchAddress.AccessType.ReadWrite);
-			m_IOManager.CreateBackDoorLatch("RH BD_SP4T_SW_CONFIG" + LogicalIdPostfix, delegate (int i) { return (ulong)(int)(m_fpgaSupportsMapping ? 0 : m_isEngineeringSample); },
-												  delegate (ulong val, int i) { if (!m_fpgaSupportsMapping) { m_isEngineeringSample = (Sp4tSwitch)val; } },
+			m_IOManager.CreateBackDoorLatch("RH BD_SP4T_SW_CONFIG" + LogicalIdPostfix, delegate (int i) { return (ulong)(int)(m_fpgaSupportsMapping ? 0 : m_remappedSp4tSwitches); },
+												  delegate (ulong val, int i) { if (!m_fpgaSupportsMapping) { m_remappedSp4tSwitches = (Sp4tSwitch)val; } },
 												  0, LatchAddress.AccessType.ReadWrite);
 
 			m_IOManager.CreateBackDoorLatch("RH BD_RF_POWER_OFF" + LogicalIdPostfix, delegate (int i) { return 0; },
@@ -870,13 +870,13 @@ namespace Keysight.ObtPhysics.NG.E7760x
 		private void configureSp4tSwitches()
 		{
 			// Hardware revisions below 2 have all SP4T switches remapped
-			Sp4tSwitch rf2RevA5422832DryRunSp4t = (HwRev >= 2) ? 0 : Sp4tSwitch.TxX | Sp4tSwitch.TxY | Sp4tSwitch.FilterTx | Sp4tSwitch.FilterRx | Sp4tSwitch.FilterTx_RxOut | Sp4tSwitch.FilterRx_TxOut;
+			Sp4tSwitch engineeringSampleSp4t = (HwRev >= 2) ? 0 : Sp4tSwitch.TxX | Sp4tSwitch.TxY | Sp4tSwitch.FilterTx | Sp4tSwitch.FilterRx | Sp4tSwitch.FilterTx_RxOut | Sp4tSwitch.FilterRx_TxOut;
 
 			Sp4tSwitch optionsSp4t = (Sp4tSwitch)boardInfo.OptionFlags;
 
 			//  XOR the configuration option flags with the engineering sample SP4T config.
-			m_isEngineeringSample = rf2RevA5422832DryRunSp4t;
-			m_isEngineeringSample ^= optionsSp4t;
+			m_remappedSp4tSwitches = engineeringSampleSp4t;
+			m_remappedSp4tSwitches ^= optionsSp4t;
 
 			// Enable Mapping?
 			byte FpgaVersion;
@@ -886,7 +886,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 			// lets configure and send it!
 			if (m_fpgaSupportsMapping)
 			{
-				m_LatchSp4tConfig.Write((byte)m_isEngineeringSample);
+				m_LatchSp4tConfig.Write((byte)m_remappedSp4tSwitches);
 			}
 		}
 
@@ -2286,7 +2286,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 		private int mapSwitch(int val, Sp4tSwitch sw)
 		{
 			// if the FPGA doesn't support mapping, responsibility is pushed to the software to map out the "switched" portions
-			if (!m_fpgaSupportsMapping && (m_isEngineeringSample & sw) != 0)
+			if (!m_fpgaSupportsMapping && (m_remappedSp4tSwitches & sw) != 0)
 			{
 				switch (val)
 				{
