@@ -2494,7 +2494,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 		/// <param name="param">not used</param>
 		private void TestSynthFreq(ulong freqMHz, int param)
 		{
-			double freqHz = (double)(freqMHz * 1E6);
+			double freqHz = freqMHz * 1E6;
 			SetCalibrationFrequency(freqHz);
 		}
 
