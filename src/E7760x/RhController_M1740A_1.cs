@@ -2192,7 +2192,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 		/// <summary>
 		/// Encode 5 dB attenuator setting from attenuation value
 		/// </summary>
-		/// <param name="val">attenuation (dB)</param>
+		/// <param name="att">attenuation (dB)</param>
 		/// <returns>setting</returns>
 		private uint EncodeAtten5(uint att)
 		{
