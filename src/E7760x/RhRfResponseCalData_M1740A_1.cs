@@ -325,13 +325,13 @@ namespace Keysight.ObtPhysics.NG.E7760x {
             var channelFile = isTx ? ucChannelDefinition : dcChannelDefinition;
             bool isUpperSideBand = GetSidebandFile(isTx)[rhChannel] > 0;
             // The index is intentionally different from HeadUCLoFreqIndex for backwards compatibility with physics calls
-            double loFreq = GetFrequencyHz(channelFile, (int)rhChannel, isUpperSideBand ? 2 : 3);
+            double loFreq = GetFrequencyHz(channelFile, rhChannel, isUpperSideBand ? 2 : 3);
 
             return GetScaledLoFreq(isTx, isUpperSideBand, rhChannel, loFreq, out div2);
         }
         private double GetScaledLoFreq(bool isTx, bool isUsb, int rhChannel, double loFreq, out bool div2) {
             var channelFile = isTx ? ucChannelDefinition : dcChannelDefinition;
-            double rfMin = GetFrequencyHz(channelFile, (int)rhChannel, 0);
+            double rfMin = GetFrequencyHz(channelFile, rhChannel, 0);
 
             double ifFreq = (isUsb) ? rfMin - loFreq * 2 : loFreq * 2 - rfMin;
 
@@ -756,7 +756,7 @@ namespace Keysight.ObtPhysics.NG.E7760x {
                 int startInt = Math.Max(txIfAt1Default - 10000, MINIMUM_TX_AT1);
                 int endInt = txIfAt1Default;
                 int attModBase = (int)ucAttModBase[chan];
-                int endAttMod = Math.Min(attModDefault + 4000, (int)MAXIMUM_ATT_MOD);
+                int endAttMod = Math.Min(attModDefault + 4000, MAXIMUM_ATT_MOD);
                 int rangeRowIdx = 0;
 
                 int crossoverRowOffset = (int)ucPathCrossoverRowOffset[chan, 0];
@@ -1336,7 +1336,7 @@ namespace Keysight.ObtPhysics.NG.E7760x {
             double tempChangeComp = 0;
             if (tempChange != 0) {
                 tempChangeComp = QueryTempCompSlope(freqIndex, encodedIndex, AlignConstants.HeadConverterType.DC,
-                                                    (AlignConstants.HeadChannels)intChan) * tempChange;
+                                                    channel) * tempChange;
             }
             actualResponse = minResp - tempChangeComp + ifCableLoss;
             dcResult.Atten_Index = encodedIndex;
@@ -1391,8 +1391,8 @@ namespace Keysight.ObtPhysics.NG.E7760x {
             hmConfig.ATT_DEMOD_dB.val = attenMod;
             hmConfig.ATT_DEMOD_DAC.val = (ushort)QueryDCDacSetting_AttDemod(attenMod, intChan);
             hmConfig.IF_RX_ATTEN_dB.val = targetIfAtt1;
-            hmConfig.RX_Phase_I.val = (byte)QueryIRMPhaseAdj(AlignConstants.HeadConverterType.DC, (AlignConstants.HeadChannels)intChan, AlignConstants.QuadratureSignalType.I);
-            hmConfig.RX_Phase_Q.val = (byte)QueryIRMPhaseAdj(AlignConstants.HeadConverterType.DC, (AlignConstants.HeadChannels)intChan, AlignConstants.QuadratureSignalType.Q);
+            hmConfig.RX_Phase_I.val = (byte)QueryIRMPhaseAdj(AlignConstants.HeadConverterType.DC, channel, AlignConstants.QuadratureSignalType.I);
+            hmConfig.RX_Phase_Q.val = (byte)QueryIRMPhaseAdj(AlignConstants.HeadConverterType.DC, channel, AlignConstants.QuadratureSignalType.Q);
             hmConfig.RX_Fine_Gain_I.val = (byte)QueryIRMGainAdj(channel, AlignConstants.QuadratureSignalType.I);
             hmConfig.RX_Fine_Gain_Q.val = (byte)QueryIRMGainAdj(channel, AlignConstants.QuadratureSignalType.Q);
         }
