@@ -325,13 +325,13 @@ namespace Keysight.ObtPhysics.NG.E7760x {
             var channelFile = isTx ? ucChannelDefinition : dcChannelDefinition;
             bool isUpperSideBand = GetSidebandFile(isTx)[rhChannel] > 0;
             // The index is intentionally different from HeadUCLoFreqIndex for backwards compatibility with physics calls
-            double loFreq = GetFrequencyHz(channelFile, rhChannel, isUpperSideBand ? 2 : 3);
+            double loFreq = GetFrequencyHz(channelFile, rhChannel, isUpperSideBand ? CH_DEF_COL_LOFREQ_USB : CH_DEF_COL_LOFREQ_LSB);
 
             return GetScaledLoFreq(isTx, isUpperSideBand, rhChannel, loFreq, out div2);
         }
         private double GetScaledLoFreq(bool isTx, bool isUsb, int rhChannel, double loFreq, out bool div2) {
             var channelFile = isTx ? ucChannelDefinition : dcChannelDefinition;
-            double rfMin = GetFrequencyHz(channelFile, rhChannel, 0);
+            double rfMin = GetFrequencyHz(channelFile, rhChannel, CH_DEF_COL_RFMINFREQ);
 
             double ifFreq = (isUsb) ? rfMin - loFreq * 2 : loFreq * 2 - rfMin;
 
