@@ -1158,14 +1158,14 @@ namespace Keysight.ObtPhysics.NG.E7760x {
             double tempChangeComp;
 
             // if a response could not be obtained with the amp path then use the attenuator path
-            int encodedStates = m_sourceAttenStates[rfPort][rhChannel];
-            for (int attenIndex = 0; attenIndex < encodedStates; attenIndex++) {
-                int decodedAttenIndex = encodeAttenState(attenIndex, isPortA, /*isAmpPath:*/ false);
-                double response = QueryAttenFlatnessResponse(freqIndex, decodedAttenIndex, AlignConstants.HeadConverterType.UC,
+            int stateCount = m_sourceAttenStates[rfPort][rhChannel];
+            for (int attenIndex = 0; attenIndex < stateCount; attenIndex++) {
+                int encodedAttenIndex = encodeAttenState(attenIndex, isPortA, /*isAmpPath:*/ false);
+                double response = QueryAttenFlatnessResponse(freqIndex, encodedAttenIndex, AlignConstants.HeadConverterType.UC,
                                                              AlignConstants.HeadUcAttType.NULL, (AlignConstants.HeadChannels)rhChannel, ucResult.LOFreq);
                 tempChangeComp = 0;
                 if (tempChange != 0) {
-                    tempChangeComp = QueryTempCompSlope(freqIndex, decodedAttenIndex, AlignConstants.HeadConverterType.UC,
+                    tempChangeComp = QueryTempCompSlope(freqIndex, encodedAttenIndex, AlignConstants.HeadConverterType.UC,
                                                         (AlignConstants.HeadChannels)rhChannel) * tempChange;
                 }
                 double delta = Math.Abs(response - (desiredResponse + tempChangeComp));
@@ -1185,14 +1185,14 @@ namespace Keysight.ObtPhysics.NG.E7760x {
                 minTempGain = 0;
 
                 // if a response could not be obtained with the attenuator path then use the amp path
-                encodedStates = m_sourceAmpStates[rfPort][rhChannel];
-                for (int ampIndex = 0; ampIndex < encodedStates; ampIndex++) {
-                    int decodedAtten = encodeAttenState(ampIndex, isPortA, /*isAmpPath:*/ true);
-                    double response = QueryAttenFlatnessResponse(freqIndex, decodedAtten, AlignConstants.HeadConverterType.UC,
+                stateCount = m_sourceAmpStates[rfPort][rhChannel];
+                for (int ampIndex = 0; ampIndex < stateCount; ampIndex++) {
+                    int encodedAmpIndex = encodeAttenState(ampIndex, isPortA, /*isAmpPath:*/ true);
+                    double response = QueryAttenFlatnessResponse(freqIndex, encodedAmpIndex, AlignConstants.HeadConverterType.UC,
                                                                  AlignConstants.HeadUcAttType.NULL, (AlignConstants.HeadChannels)rhChannel, ucResult.LOFreq);
                     tempChangeComp = 0;
                     if (tempChange != 0) {
-                        tempChangeComp = QueryTempCompSlope(freqIndex, decodedAtten, AlignConstants.HeadConverterType.UC,
+                        tempChangeComp = QueryTempCompSlope(freqIndex, encodedAmpIndex, AlignConstants.HeadConverterType.UC,
                                                             (AlignConstants.HeadChannels)rhChannel) * tempChange;
                     }
                     double delta = Math.Abs(response - (desiredResponse + tempChangeComp));
