@@ -1883,8 +1883,8 @@ namespace Keysight.ObtPhysics.NG.E7760x {
             decodeAttenState(encodedAttenIndex, !isSourceConverter, out rfPort, out isAttenPath, out dummyFile, out dummyStates);
 
             int unregCol = (isAttenPath ? 2 : 0) + (isUSB ? 0 : 1);
-            var assFile = isSourceConverter ? ucTempComp : dcTempComp;
-            return GetPowerDb(assFile, (int)channel, unregCol);
+            var tempCompFile = isSourceConverter ? ucTempComp : dcTempComp;
+            return GetPowerDb(tempCompFile, (int)channel, unregCol);
         }
         public double QueryTempCompFileTemperature(double frequencyIndex, int encodedAttenIndex,
                                                    AlignConstants.HeadConverterType converterType,
