@@ -11,7 +11,7 @@ using System.Linq;
 namespace Keysight.ObtPhysics.NG.E7760x
 {
     //===============================================================
-    // Class   : RhRfResponseCalData_187
+    // Class   : RhRfResponseCalData187
     //
     // Purpose : Loads the calibration files of the remote head and builds
     //   the source and receiver flatness tables, the SEM tables and the
