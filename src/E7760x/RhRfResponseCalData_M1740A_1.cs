@@ -325,13 +325,13 @@ namespace Keysight.ObtPhysics.NG.E7760x {
             var channelFile = isTx ? ucChannelDefinition : dcChannelDefinition;
             bool isUpperSideBand = GetSidebandFile(isTx)[rhChannel] > 0;
             // The index is intentionally different from HeadUCLoFreqIndex for backwards compatibility with physics calls
-            double loFreq = GetFrequencyHz(channelFile, (int)rhChannel, isUpperSideBand ? 2 : 3);
+            double loFreq = GetFrequencyHz(channelFile, rhChannel, isUpperSideBand ? CH_DEF_COL_LOFREQ_USB : CH_DEF_COL_LOFREQ_LSB);
 
             return GetScaledLoFreq(isTx, isUpperSideBand, rhChannel, loFreq, out div2);
         }
         private double GetScaledLoFreq(bool isTx, bool isUsb, int rhChannel, double loFreq, out bool div2) {
             var channelFile = isTx ? ucChannelDefinition : dcChannelDefinition;
-            double rfMin = GetFrequencyHz(channelFile, (int)rhChannel, 0);
+            double rfMin = GetFrequencyHz(channelFile, rhChannel, CH_DEF_COL_RFMINFREQ);
 
             double ifFreq = (isUsb) ? rfMin - loFreq * 2 : loFreq * 2 - rfMin;
 
@@ -756,7 +756,7 @@ namespace Keysight.ObtPhysics.NG.E7760x {
                 int startInt = Math.Max(txIfAt1Default - 10000, MINIMUM_TX_AT1);
                 int endInt = txIfAt1Default;
                 int attModBase = (int)ucAttModBase[chan];
-                int endAttMod = Math.Min(attModDefault + 4000, (int)MAXIMUM_ATT_MOD);
+                int endAttMod = Math.Min(attModDefault + 4000, MAXIMUM_ATT_MOD);
                 int rangeRowIdx = 0;
 
                 int crossoverRowOffset = (int)ucPathCrossoverRowOffset[chan, 0];
@@ -1158,14 +1158,14 @@ namespace Keysight.ObtPhysics.NG.E7760x {
             double tempChangeComp;
 
             // if a response could not be obtained with the amp path then use the attenuator path
-            int encodedStates = m_sourceAttenStates[rfPort][rhChannel];
-            for (int attenIndex = 0; attenIndex < encodedStates; attenIndex++) {
-                int decodedAttenIndex = encodeAttenState(attenIndex, isPortA, /*isAmpPath:*/ false);
-                double response = QueryAttenFlatnessResponse(freqIndex, decodedAttenIndex, AlignConstants.HeadConverterType.UC,
+            int stateCount = m_sourceAttenStates[rfPort][rhChannel];
+            for (int attenIndex = 0; attenIndex < stateCount; attenIndex++) {
+                int encodedAttenIndex = encodeAttenState(attenIndex, isPortA, /*isAmpPath:*/ false);
+                double response = QueryAttenFlatnessResponse(freqIndex, encodedAttenIndex, AlignConstants.HeadConverterType.UC,
                                                              AlignConstants.HeadUcAttType.NULL, (AlignConstants.HeadChannels)rhChannel, ucResult.LOFreq);
                 tempChangeComp = 0;
                 if (tempChange != 0) {
-                    tempChangeComp = QueryTempCompSlope(freqIndex, decodedAttenIndex, AlignConstants.HeadConverterType.UC,
+                    tempChangeComp = QueryTempCompSlope(freqIndex, encodedAttenIndex, AlignConstants.HeadConverterType.UC,
                                                         (AlignConstants.HeadChannels)rhChannel) * tempChange;
                 }
                 double delta = Math.Abs(response - (desiredResponse + tempChangeComp));
@@ -1185,14 +1185,14 @@ namespace Keysight.ObtPhysics.NG.E7760x {
                 minTempGain = 0;
 
                 // if a response could not be obtained with the attenuator path then use the amp path
-                encodedStates = m_sourceAmpStates[rfPort][rhChannel];
-                for (int ampIndex = 0; ampIndex < encodedStates; ampIndex++) {
-                    int decodedAtten = encodeAttenState(ampIndex, isPortA, /*isAmpPath:*/ true);
-                    double response = QueryAttenFlatnessResponse(freqIndex, decodedAtten, AlignConstants.HeadConverterType.UC,
+                stateCount = m_sourceAmpStates[rfPort][rhChannel];
+                for (int ampIndex = 0; ampIndex < stateCount; ampIndex++) {
+                    int encodedAmpIndex = encodeAttenState(ampIndex, isPortA, /*isAmpPath:*/ true);
+                    double response = QueryAttenFlatnessResponse(freqIndex, encodedAmpIndex, AlignConstants.HeadConverterType.UC,
                                                                  AlignConstants.HeadUcAttType.NULL, (AlignConstants.HeadChannels)rhChannel, ucResult.LOFreq);
                     tempChangeComp = 0;
                     if (tempChange != 0) {
-                        tempChangeComp = QueryTempCompSlope(freqIndex, decodedAtten, AlignConstants.HeadConverterType.UC,
+                        tempChangeComp = QueryTempCompSlope(freqIndex, encodedAmpIndex, AlignConstants.HeadConverterType.UC,
                                                             (AlignConstants.HeadChannels)rhChannel) * tempChange;
                     }
                     double delta = Math.Abs(response - (desiredResponse + tempChangeComp));
@@ -1336,7 +1336,7 @@ namespace Keysight.ObtPhysics.NG.E7760x {
             double tempChangeComp = 0;
             if (tempChange != 0) {
                 tempChangeComp = QueryTempCompSlope(freqIndex, encodedIndex, AlignConstants.HeadConverterType.DC,
-                                                    (AlignConstants.HeadChannels)intChan) * tempChange;
+                                                    channel) * tempChange;
             }
             actualResponse = minResp - tempChangeComp + ifCableLoss;
             dcResult.Atten_Index = encodedIndex;
@@ -1391,8 +1391,8 @@ namespace Keysight.ObtPhysics.NG.E7760x {
             hmConfig.ATT_DEMOD_dB.val = attenMod;
             hmConfig.ATT_DEMOD_DAC.val = (ushort)QueryDCDacSetting_AttDemod(attenMod, intChan);
             hmConfig.IF_RX_ATTEN_dB.val = targetIfAtt1;
-            hmConfig.RX_Phase_I.val = (byte)QueryIRMPhaseAdj(AlignConstants.HeadConverterType.DC, (AlignConstants.HeadChannels)intChan, AlignConstants.QuadratureSignalType.I);
-            hmConfig.RX_Phase_Q.val = (byte)QueryIRMPhaseAdj(AlignConstants.HeadConverterType.DC, (AlignConstants.HeadChannels)intChan, AlignConstants.QuadratureSignalType.Q);
+            hmConfig.RX_Phase_I.val = (byte)QueryIRMPhaseAdj(AlignConstants.HeadConverterType.DC, channel, AlignConstants.QuadratureSignalType.I);
+            hmConfig.RX_Phase_Q.val = (byte)QueryIRMPhaseAdj(AlignConstants.HeadConverterType.DC, channel, AlignConstants.QuadratureSignalType.Q);
             hmConfig.RX_Fine_Gain_I.val = (byte)QueryIRMGainAdj(channel, AlignConstants.QuadratureSignalType.I);
             hmConfig.RX_Fine_Gain_Q.val = (byte)QueryIRMGainAdj(channel, AlignConstants.QuadratureSignalType.Q);
         }
@@ -1883,8 +1883,8 @@ namespace Keysight.ObtPhysics.NG.E7760x {
             decodeAttenState(encodedAttenIndex, !isSourceConverter, out rfPort, out isAttenPath, out dummyFile, out dummyStates);
 
             int unregCol = (isAttenPath ? 2 : 0) + (isUSB ? 0 : 1);
-            var assFile = isSourceConverter ? ucTempComp : dcTempComp;
-            return GetPowerDb(assFile, (int)channel, unregCol);
+            var tempCompFile = isSourceConverter ? ucTempComp : dcTempComp;
+            return GetPowerDb(tempCompFile, (int)channel, unregCol);
         }
         public double QueryTempCompFileTemperature(double frequencyIndex, int encodedAttenIndex,
                                                    AlignConstants.HeadConverterType converterType,
