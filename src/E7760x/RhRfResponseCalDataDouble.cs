@@ -1005,9 +1005,9 @@ namespace Keysight.ObtPhysics.NG.E7760x
             hwSettings.ATT7_1_dB.val = UCATTEN7_1;
             hwSettings.ATT7_2_DAC.val = UCATTEN7_2;
             hwSettings.ATT7_3_dB.val = UCATTEN7_3_dB;
-            hwSettings.ATT7_3_DAC.val = (ushort)QueryUCDacSetting_Att7_3((double)UCATTEN7_3_dB);
+            hwSettings.ATT7_3_DAC.val = (ushort)QueryUCDacSetting_Att7_3(UCATTEN7_3_dB);
             hwSettings.ATT7_4_dB.val = UCATTEN7_4_dB;
-            hwSettings.ATT7_4_DAC.val = (ushort)QueryUCDacSetting_Att7_4((double)UCATTEN7_4_dB);
+            hwSettings.ATT7_4_DAC.val = (ushort)QueryUCDacSetting_Att7_4(UCATTEN7_4_dB);
             hwSettings.UseTxAmpPath.val = isAmp;
             hwSettings.TxLowPowerMode.val = lowPowerMode;
 
