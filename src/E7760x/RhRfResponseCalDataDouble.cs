@@ -696,8 +696,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             }
             double resLl = responseFile[(int)Math.Floor(frequencyIndex), HeadIndex];
             double resUr = responseFile[(int)Math.Ceiling(frequencyIndex), HeadIndex];
-            double res = resLl + (resUr - resLl) * (frequencyIndex - Math.Floor(frequencyIndex));
-            return res;
+            return resLl + (resUr - resLl) * (frequencyIndex - Math.Floor(frequencyIndex));
         }
         #endregion
 
@@ -894,12 +893,11 @@ namespace Keysight.ObtPhysics.NG.E7760x
         /// <param name="desiredResponse"></param>
         /// <param name="actualResponse"></param>
         /// <returns></returns>
-        private bool QueryUCAttenState(bool lowPowerMode, int rhChannel, double freqIndex, double tempChange,
+        private bool QueryUCAttenState(bool lowPowerMode, int channel, double freqIndex, double tempChange,
             RhUcCompensatorResult ucResult, double desiredResponse, out double actualResponse)
         {
             double cableLoss = ucResult.IfCableLoss;
             desiredResponse -= cableLoss;
-            int channel = rhChannel;
             int freqPt = (int)Math.Round(freqIndex);
 
             //Hardware frequency dependent target IF drive attenuator settings
@@ -956,7 +954,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 if (tempChange != 0)
                 {
                     tempchangerow = QueryTempCompSlope(freqIndex, attenState, AlignConstants.HeadConverterType.UC,
-                        (AlignConstants.HeadChannels)rhChannel) * tempChange;
+                        (AlignConstants.HeadChannels)channel) * tempChange;
                 }
 
                 double deltaResp = Math.Abs(rowresp - (desiredResponse + tempchangerow));
@@ -1284,8 +1282,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         {
             CalFile file = getCalFile(converterType, lfIfDcFlatnessFreqIndex,
                 lfIfUcFlatnessFreqIndex, hfIfDcFlatnessFreqIndex, hfIfUcFlatnessFreqIndex);
-            double frequency = CommonCalData.QueryFrequencyIndex(frequencyInHz, file, -1, -1, (int)channel);
-            return frequency;
+            return CommonCalData.QueryFrequencyIndex(frequencyInHz, file, -1, -1, (int)channel);
         }
 
         public void QueryChannelDefinition(AlignConstants.HeadChannels channel, AlignConstants.HeadConverterType convertype,
