@@ -319,14 +319,14 @@ namespace Keysight.ObtPhysics.NG.E7760x
         {
             if(hwSettings is RhHwSettingsDouble)
             {
-                RhHwSettingsDouble hWSettings = (RhHwSettingsDouble)hwSettings;
+                RhHwSettingsDouble dspHwSettings = (RhHwSettingsDouble)hwSettings;
                 if (isTxAtten)
                 {
-                    hWSettings.TX_ATT6_4_dB.val = (byte)loAtten;
+                    dspHwSettings.TX_ATT6_4_dB.val = (byte)loAtten;
                 }
                 else
                 {
-                    hWSettings.RX_ATT6_4_dB.val = (byte)loAtten;
+                    dspHwSettings.RX_ATT6_4_dB.val = (byte)loAtten;
                 }
             }
         }
@@ -1393,13 +1393,13 @@ namespace Keysight.ObtPhysics.NG.E7760x
             byte UCATTEN6_1_dB = (byte)GetPowerDb(dsUcAtt6_1_Default, (int)channel);
             byte UCATTEN6_2_dB = (byte)GetPowerDb(dsUcAtt6_2_Default, (int)channel);
             byte UCATTEN7_1_dB = (byte)GetPowerDb(dsUcAtt7_1_Default, (int)channel);
-            ushort UCATTEN7_2_dB = (ushort)dsUcAtt7_2_Setting[(int)channel];
+            ushort UCATTEN7_2_DAC = (ushort)dsUcAtt7_2_Setting[(int)channel];
 
             RhHwSettingsDouble dspHwSettings = (RhHwSettingsDouble)hwSettings;
             dspHwSettings.ATT6_1_dB.val = UCATTEN6_1_dB;
             dspHwSettings.ATT6_2_dB.val = UCATTEN6_2_dB;
             dspHwSettings.ATT7_1_dB.val = UCATTEN7_1_dB;
-            dspHwSettings.ATT7_2_DAC.val = UCATTEN7_2_dB;
+            dspHwSettings.ATT7_2_DAC.val = UCATTEN7_2_DAC;
         }
 
         /// <summary>
@@ -1757,8 +1757,8 @@ namespace Keysight.ObtPhysics.NG.E7760x
         /// <returns></returns>
         public double QueryUCDetectorTargetIfDrive(AlignConstants.HeadChannels channel)
         {
-            int headIndex = IfPortConfig == RhIfPortConfig.High ? 1 : 0;
-            return GetPowerDb(dsUcReferencePower, headIndex);
+            int ifPortIndex = IfPortConfig == RhIfPortConfig.High ? 1 : 0;
+            return GetPowerDb(dsUcReferencePower, ifPortIndex);
         }
         /// <summary>
         /// IF drive result calculations for DC cal files
