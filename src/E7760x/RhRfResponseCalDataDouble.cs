@@ -319,14 +319,14 @@ namespace Keysight.ObtPhysics.NG.E7760x
         {
             if(hwSettings is RhHwSettingsDouble)
             {
-                RhHwSettingsDouble hWSettings = (RhHwSettingsDouble)hwSettings;
+                RhHwSettingsDouble dspHwSettings = (RhHwSettingsDouble)hwSettings;
                 if (isTxAtten)
                 {
-                    hWSettings.TX_ATT6_4_dB.val = (byte)loAtten;
+                    dspHwSettings.TX_ATT6_4_dB.val = (byte)loAtten;
                 }
                 else
                 {
-                    hWSettings.RX_ATT6_4_dB.val = (byte)loAtten;
+                    dspHwSettings.RX_ATT6_4_dB.val = (byte)loAtten;
                 }
             }
         }
@@ -696,8 +696,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             }
             double resLl = responseFile[(int)Math.Floor(frequencyIndex), HeadIndex];
             double resUr = responseFile[(int)Math.Ceiling(frequencyIndex), HeadIndex];
-            double res = resLl + (resUr - resLl) * (frequencyIndex - Math.Floor(frequencyIndex));
-            return res;
+            return resLl + (resUr - resLl) * (frequencyIndex - Math.Floor(frequencyIndex));
         }
         #endregion
 
@@ -894,12 +893,11 @@ namespace Keysight.ObtPhysics.NG.E7760x
         /// <param name="desiredResponse"></param>
         /// <param name="actualResponse"></param>
         /// <returns></returns>
-        private bool QueryUCAttenState(bool lowPowerMode, int rhChannel, double freqIndex, double tempChange,
+        private bool QueryUCAttenState(bool lowPowerMode, int channel, double freqIndex, double tempChange,
             RhUcCompensatorResult ucResult, double desiredResponse, out double actualResponse)
         {
             double cableLoss = ucResult.IfCableLoss;
             desiredResponse -= cableLoss;
-            int channel = rhChannel;
             int freqPt = (int)Math.Round(freqIndex);
 
             //Hardware frequency dependent target IF drive attenuator settings
@@ -956,7 +954,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 if (tempChange != 0)
                 {
                     tempchangerow = QueryTempCompSlope(freqIndex, attenState, AlignConstants.HeadConverterType.UC,
-                        (AlignConstants.HeadChannels)rhChannel) * tempChange;
+                        (AlignConstants.HeadChannels)channel) * tempChange;
                 }
 
                 double deltaResp = Math.Abs(rowresp - (desiredResponse + tempchangerow));
@@ -1005,9 +1003,9 @@ namespace Keysight.ObtPhysics.NG.E7760x
             hwSettings.ATT7_1_dB.val = UCATTEN7_1;
             hwSettings.ATT7_2_DAC.val = UCATTEN7_2;
             hwSettings.ATT7_3_dB.val = UCATTEN7_3_dB;
-            hwSettings.ATT7_3_DAC.val = (ushort)QueryUCDacSetting_Att7_3((double)UCATTEN7_3_dB);
+            hwSettings.ATT7_3_DAC.val = (ushort)QueryUCDacSetting_Att7_3(UCATTEN7_3_dB);
             hwSettings.ATT7_4_dB.val = UCATTEN7_4_dB;
-            hwSettings.ATT7_4_DAC.val = (ushort)QueryUCDacSetting_Att7_4((double)UCATTEN7_4_dB);
+            hwSettings.ATT7_4_DAC.val = (ushort)QueryUCDacSetting_Att7_4(UCATTEN7_4_dB);
             hwSettings.UseTxAmpPath.val = isAmp;
             hwSettings.TxLowPowerMode.val = lowPowerMode;
 
@@ -1284,8 +1282,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         {
             CalFile file = getCalFile(converterType, lfIfDcFlatnessFreqIndex,
                 lfIfUcFlatnessFreqIndex, hfIfDcFlatnessFreqIndex, hfIfUcFlatnessFreqIndex);
-            double frequency = CommonCalData.QueryFrequencyIndex(frequencyInHz, file, -1, -1, (int)channel);
-            return frequency;
+            return CommonCalData.QueryFrequencyIndex(frequencyInHz, file, -1, -1, (int)channel);
         }
 
         public void QueryChannelDefinition(AlignConstants.HeadChannels channel, AlignConstants.HeadConverterType convertype,
@@ -1396,13 +1393,13 @@ namespace Keysight.ObtPhysics.NG.E7760x
             byte UCATTEN6_1_dB = (byte)GetPowerDb(dsUcAtt6_1_Default, (int)channel);
             byte UCATTEN6_2_dB = (byte)GetPowerDb(dsUcAtt6_2_Default, (int)channel);
             byte UCATTEN7_1_dB = (byte)GetPowerDb(dsUcAtt7_1_Default, (int)channel);
-            ushort UCATTEN7_2_dB = (ushort)dsUcAtt7_2_Setting[(int)channel];
+            ushort UCATTEN7_2_DAC = (ushort)dsUcAtt7_2_Setting[(int)channel];
 
             RhHwSettingsDouble dspHwSettings = (RhHwSettingsDouble)hwSettings;
             dspHwSettings.ATT6_1_dB.val = UCATTEN6_1_dB;
             dspHwSettings.ATT6_2_dB.val = UCATTEN6_2_dB;
             dspHwSettings.ATT7_1_dB.val = UCATTEN7_1_dB;
-            dspHwSettings.ATT7_2_DAC.val = UCATTEN7_2_dB;
+            dspHwSettings.ATT7_2_DAC.val = UCATTEN7_2_DAC;
         }
 
         /// <summary>
@@ -1760,8 +1757,8 @@ namespace Keysight.ObtPhysics.NG.E7760x
         /// <returns></returns>
         public double QueryUCDetectorTargetIfDrive(AlignConstants.HeadChannels channel)
         {
-            int headIndex = IfPortConfig == RhIfPortConfig.High ? 1 : 0;
-            return GetPowerDb(dsUcReferencePower, headIndex);
+            int ifPortIndex = IfPortConfig == RhIfPortConfig.High ? 1 : 0;
+            return GetPowerDb(dsUcReferencePower, ifPortIndex);
         }
         /// <summary>
         /// IF drive result calculations for DC cal files
