@@ -350,8 +350,8 @@ namespace Keysight.ObtPhysics.NG.E7760x
         public void UpdateRhGain(RhDcCompensatorConfig config, double inputPower, RhDcCompensatorResult result, bool tempCompOn)
         {
             bool isSEM = (config.SEM_isSegment && config.SEM_SegmentIndex != 0);
-            int i = config.headIndex;
-            IRhRfResponseCalData calData = RhRfResponseCalData[i];
+            int headIndex = config.headIndex;
+            IRhRfResponseCalData calData = RhRfResponseCalData[headIndex];
             RhHwSettings hwSettings = calData.VerifyHwConfig(result);
 
             GetFrequencies(config, result, calData);
@@ -420,7 +420,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 PhysicsTrace.Trace(TraceEventType.Information, String.Format("Reading temperature used during Head calibration: {0}", timeTempValue));
                 if (timeTempValue > 0.1) // default is zero which means off
                 {
-                    double temp = ShadowTemperatures.GetRfHeadTemperature(i);                    
+                    double temp = ShadowTemperatures.GetRfHeadTemperature(headIndex);                    
                     tempOffset = temp - timeTempValue;
                     PhysicsTrace.Trace(TraceEventType.Information, String.Format("Reading current Head Temperature: {0}", temp));
                 }
@@ -533,7 +533,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
             result.RhSEMGainDelta = semFlatness - result.RhGain + -1 * (totalSegmentIfCableLossdB - result.IfCableLoss);
 
-            CheckAndOverrideDCAttens(ref result, config.Frequency, inputPower, i);
+            CheckAndOverrideDCAttens(ref result, config.Frequency, inputPower, headIndex);
         }
 
         private bool CheckAndOverrideDCAttens(ref RhDcCompensatorResult setup, double freq, double amp, int headIndex)
@@ -580,8 +580,8 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
         public void UpdateRhOutputPower(RhUcCompensatorConfig config, RhUcCompensatorResult result, bool tempCompOn)
         {
-            int i = config.headIndex;
-            IRhRfResponseCalData calData = RhRfResponseCalData[i];
+            int headIndex = config.headIndex;
+            IRhRfResponseCalData calData = RhRfResponseCalData[headIndex];
             RhHwSettings hwSettings = calData.VerifyHwConfig(result);
 
             // set LO freq in result
@@ -619,7 +619,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 PhysicsTrace.Trace(TraceEventType.Information, String.Format("Reading temperature used during Head calibration: {0}", timeTempInCelsius));
                 if (timeTempInCelsius > 0.1)  // default is zero which means off
                 {
-                    double temp = ShadowTemperatures.GetRfHeadTemperature(i);
+                    double temp = ShadowTemperatures.GetRfHeadTemperature(headIndex);
                     tempOffset = temp - timeTempInCelsius;
                     PhysicsTrace.Trace(TraceEventType.Information, String.Format("Reading current Head Temperature: {0}", temp));
                 }
@@ -664,7 +664,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             
             result.IfPower = config.Level - result.RhGain;
 
-            if (CheckAndOverrideUCAttens(ref result, config.Frequency, config.Level, i))
+            if (CheckAndOverrideUCAttens(ref result, config.Frequency, config.Level, headIndex))
             {
                 PhysicsTrace.Trace(TraceEventType.Information, "Head UC attens overwritten by file.");
             }
