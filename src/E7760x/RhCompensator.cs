@@ -632,10 +632,10 @@ namespace Keysight.ObtPhysics.NG.E7760x
             // prevents high power offsets from altering out_low_power_mode which is saved/restored by the timing
             result.LowPowerMode = false;
             bool highPowerMode = calData.QueryAttenState(config, result, genericFreq, tempOffset, driveAtten, out extraAtten);
-            RhPowerModeConfig highPowerConfig = calData.SourceLowPowerModeConfig;
+            RhPowerModeConfig sourcePowerModeConfig = calData.SourceLowPowerModeConfig;
             if (highPowerMode)
             {
-                if (highPowerConfig == RhPowerModeConfig.Variable)
+                if (sourcePowerModeConfig == RhPowerModeConfig.Variable)
                 {
                     ucOffset = calData.QueryVariablePowerModeOffset(genericFreq, HeadConverterType.UC, (HeadChannels)channel, null);
                 }
@@ -648,7 +648,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 calData.QueryAttenState(config, result, genericFreq, tempOffset, driveAtten - ucOffset, out extraAtten);
 
                 // variable mode can override cal value
-                if (highPowerConfig == RhPowerModeConfig.Variable)
+                if (sourcePowerModeConfig == RhPowerModeConfig.Variable)
                 {
                     ucOffset = calData.QueryVariablePowerModeOffset(genericFreq, HeadConverterType.UC, (HeadChannels)channel, hwSettings);
                 }
