@@ -58,7 +58,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         private Latch m_LatchDs13Red, m_LatchDs13Green, m_LatchDs13Blue;
         private Latch m_LatchDs14Red, m_LatchDs14Green, m_LatchDs14Blue;
         private Latch m_LatchRxIfLpbkEn;
-        private Latch m_LatchAbuxMuxSel;
+        private Latch m_LatchAbusMuxSel;
         private Latch m_LatchAbusRxEn;
         private Latch m_LatchAbusTxEn;
         private Latch m_LatchTxP3v3En;
@@ -266,7 +266,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             m_LatchDs14Green = GetRhLatch("DS14_GREEN");
             m_LatchDs14Blue = GetRhLatch("DS14_BLUE");
             m_LatchRxIfLpbkEn = GetRhLatch("MMW_DUAL_STG_RX_IF_LPBK_EN");
-            m_LatchAbuxMuxSel = GetRhLatch("MMW_DUAL_STG_ABUS_MUX");
+            m_LatchAbusMuxSel = GetRhLatch("MMW_DUAL_STG_ABUS_MUX");
             m_LatchAbusRxEn = GetRhLatch("MMW_DUAL_STG_ABUS_RX_EN");
             m_LatchAbusTxEn = GetRhLatch("MMW_DUAL_STG_ABUS_TX_EN");
             m_LatchTxP3v3En = GetRhLatch("TX_P3V3_EN");
@@ -390,7 +390,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             m_LatchRxIfLpbkEn.Write(1);
 
             // Default setting for these latches
-            m_LatchAbuxMuxSel.Write(0);
+            m_LatchAbusMuxSel.Write(0);
             m_LatchAbusRxEn.Write(0);
             m_LatchAbusTxEn.Write(0);
 
