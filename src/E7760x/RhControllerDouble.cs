@@ -945,7 +945,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         private ushort GetRfDac(ushort val)
         {
             val = Math.Max(Math.Min(val, GetRfDacMax()), GetRfDacMin());
-            return val = (ushort)(val << 2);
+            return (ushort)(val << 2);
         }
 
         private ushort GetRfDacMin()
