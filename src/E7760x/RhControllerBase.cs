@@ -165,16 +165,16 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
 			switch (HwId)
 			{
-				case 0xBB:
+				case HwSystemConfig.HWID_RH:
 					Model = "M1650A";
 					break;
-				case 0xCD:
+				case HwSystemConfig.HWID_RH_28GHZ:
 					Model = "M1620A";
 					break;
-				case 0xD5:
+				case HwSystemConfig.HWID_RH_DS:
 					Model = "M1720A";
 					break;
-				case 0xE9:
+				case HwSystemConfig.HWID_RH_DB:
 					Model = "M1740A";
 					// Assemblies from rev 2 on reuse the rev 1 head cal
 					int rev = HwRev >= 2 ? 1 : HwRev;
@@ -538,7 +538,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 			//
 			// Detect support for blanking
 			//
-			if (HwId == 0xBB)
+			if (HwId == HwSystemConfig.HWID_RH)
 			{
 				if (HwRev < 2)
 				{
@@ -656,10 +656,10 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
 			switch (HwId)
 			{
-			case 0xD5:
+			case HwSystemConfig.HWID_RH_DS:
 				m_LatchLoDetectorM1720.Read(out out_val);
 				break;
-			case 0xE9: //m1740
+			case HwSystemConfig.HWID_RH_DB: //m1740
 				m_LatchLoTxDetM1740.Read(out out_val);
 				break;
 			default:
@@ -675,10 +675,10 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
 			switch (HwId)
 			{
-			case 0xD5:
+			case HwSystemConfig.HWID_RH_DS:
 				m_LatchLoDetectorM1720.Read(out out_val);
 				break;
-			case 0xE9: //m1740
+			case HwSystemConfig.HWID_RH_DB: //m1740
 				m_LatchLoRxDetM1740.Read(out out_val);
 				break;
 			default:
@@ -822,7 +822,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 			int indexOffset = (LogicalId * 3) + (int)dacType;
 
 			double dummyData = 0.0;
-			m_calDataManager.GetCalFileValue(7165, indexOffset, out dummyData);
+			m_calDataManager.GetCalFileValue(CalFileNumbers.CAL_FN_SRC_TRIGGER_DAC, indexOffset, out dummyData);
 
 			return dummyData;
 		}

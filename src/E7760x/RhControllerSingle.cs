@@ -124,7 +124,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             m_LatchDhcsLoAtten[1] = GetLatch("RH RCV_LO_ATTEN" + suffix);
             
             //more latches with different names
-            if(HwId == 205)
+            if(HwId == HwSystemConfig.HWID_RH_28GHZ)
             {
                 m_LatchDhcsAtt10En[0] = GetLatch("RH TRANS_ATT_10_EN" + suffix);
                 m_LatchDhcsAtt10En[1] = GetLatch("RH RCV_ATT_10_EN" + suffix);
@@ -268,11 +268,11 @@ namespace Keysight.ObtPhysics.NG.E7760x
             m_LatchControlAll.Read(out ctrl);
             m_LatchControlAll.Write(ctrl);
 
-            if (HwId == 205 || HwRev >= 1)
+            if (HwId == HwSystemConfig.HWID_RH_28GHZ || HwRev >= 1)
             {
                 //These are common to all external LO operation
                 m_LatchExtLoEn.Write(1);
-                if(HwId == 205 && HwRev >= 1)
+                if(HwId == HwSystemConfig.HWID_RH_28GHZ && HwRev >= 1)
                 {
                     //fe525 multiplies up external LO, we don't
                     m_LatchLoMultEn.Write(0);
@@ -295,7 +295,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
             //Valon branch switches
             if(m_LatchDhcsRxMixEn[0] != null) InitLatchPair(m_LatchDhcsRxMixEn, 1);
-            if (HwId == 205 || HwRev >= 2) InitLatchPair(m_LatchDhcsAtt10En, 1);
+            if (HwId == HwSystemConfig.HWID_RH_28GHZ || HwRev >= 2) InitLatchPair(m_LatchDhcsAtt10En, 1);
             else InitLatchPair(m_LatchDhcsRxIfEn, 1);
             InitLatchPair(m_LatchDhcsRxLoEn, 1);
             InitLatchPair(m_LatchDhcsRxPwrEn, 1);
@@ -499,7 +499,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             bool txFilter = GetTxFilter();
 
             //Extra atten
-            if (HwId == 205 || HwRev >= 2)
+            if (HwId == HwSystemConfig.HWID_RH_28GHZ || HwRev >= 2)
             {
                 ulong txTrCtrl = m_LatchDhcsTrCtrl[TX_INDEX].Value;
             }
@@ -512,7 +512,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             byte RxDriveAtten = GetRxDriveAtten();
 
             //Extra atten
-            if (HwId == 205 || HwRev >= 1)
+            if (HwId == HwSystemConfig.HWID_RH_28GHZ || HwRev >= 1)
             {
                 ulong rxTrCtrl = m_LatchDhcsTrCtrl[RX_INDEX].Value;
             }
@@ -649,15 +649,15 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
         ushort GetMmwDacMin()
         {
-            if (HwId == 205)
-                return (ushort)(8250);
+            if (HwId == HwSystemConfig.HWID_RH_28GHZ)
+                return HardwareConstants.HD_MIN_ATT7_1_DAC_28G;
             else
-                return (ushort)(13824); 
+                return HardwareConstants.HD_MIN_ATT7_1_DAC_60G; 
         }
 
         ushort GetMmwDacMax()
         {
-            return (ushort)(16383);
+            return HardwareConstants.HD_MAX_ATT7_1_DAC;
         }
 
         void SetRxIfAtten(byte atten)
@@ -697,7 +697,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             //fe515/8 rev 2 controls T-R att with signals to control board
             //fe515 rev 1 controls it with RH2
             //fe560 always uses control board
-            if (HwId == 187 && HwRev < 2)
+            if (HwId == HwSystemConfig.HWID_RH && HwRev < 2)
                 return;
 
             uint TR_CTRL = extraAtten ? 0x2U : 0x0; //If better isolation is desired, select the 20dB att on RH (enables t/r switch)
@@ -758,7 +758,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         void EnableCalibrationSource(bool isEnabled, bool useDoubler)
         {
             //Enable synth control by chip
-            if (HwId == 205 || HwRev >= 1)
+            if (HwId == HwSystemConfig.HWID_RH_28GHZ || HwRev >= 1)
             {
                 m_LatchCalPllCe.LazyWrite(1);
             }
