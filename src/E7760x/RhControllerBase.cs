@@ -821,10 +821,10 @@ namespace Keysight.ObtPhysics.NG.E7760x
 		{
 			int indexOffset = (LogicalId * 3) + (int)dacType;
 
-			double dummyData = 0.0;
-			m_calDataManager.GetCalFileValue(CalFileNumbers.CAL_FN_SRC_TRIGGER_DAC, indexOffset, out dummyData);
+			double dacValue = 0.0;
+			m_calDataManager.GetCalFileValue(CalFileNumbers.CAL_FN_SRC_TRIGGER_DAC, indexOffset, out dacValue);
 
-			return dummyData;
+			return dacValue;
 		}
 
 		public virtual void SetTriggerDac(RhTrigDacType dacType, uint dacVal)

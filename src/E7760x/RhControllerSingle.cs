@@ -486,14 +486,14 @@ namespace Keysight.ObtPhysics.NG.E7760x
             //Interpreting the thermometer codes is annoyingly complicated
 
             //LO atten is a thermometer code
-            byte TxThA = (byte)((~m_LatchDhcsLoAtten[TX_INDEX].Value & 0x7) << 1);
+            byte txLoAtten = (byte)((~m_LatchDhcsLoAtten[TX_INDEX].Value & 0x7) << 1);
 
             //IF atten
-            byte TxThB = (byte)((~m_LatchDhcsAttenTx1[TX_INDEX].Value & 0x7) << 1);
-            byte TxThC = (byte)((~m_LatchDhcsAttenTx2[TX_INDEX].Value & 0x7) << 1);
+            byte txIfAtten1 = (byte)((~m_LatchDhcsAttenTx1[TX_INDEX].Value & 0x7) << 1);
+            byte txIfAtten2 = (byte)((~m_LatchDhcsAttenTx2[TX_INDEX].Value & 0x7) << 1);
 
             //MMW attens
-            ushort TxThD = (ushort)(m_LatchMmwDacValC.Value >> 2);
+            ushort txMmwDac = (ushort)(m_LatchMmwDacValC.Value >> 2);
 
             //FE515 added filter select
             bool txFilter = GetTxFilter();
@@ -505,10 +505,10 @@ namespace Keysight.ObtPhysics.NG.E7760x
             }
             //Rx
             //LO atten is a thermometer code
-            byte RxThA = (byte)((~m_LatchDhcsLoAtten[RX_INDEX].Value & 0x7) << 1);
+            byte rxLoAtten = (byte)((~m_LatchDhcsLoAtten[RX_INDEX].Value & 0x7) << 1);
 
-            byte RxThB = (byte)((~m_LatchDhcsAttenRx1[RX_INDEX].Value & 0x7) << 1);
-            ushort RxThC = (ushort)(m_LatchMmwDacValB.Value >> 2);
+            byte rxIfAtten = (byte)((~m_LatchDhcsAttenRx1[RX_INDEX].Value & 0x7) << 1);
+            ushort rxMmwDac = (ushort)(m_LatchMmwDacValB.Value >> 2);
             byte RxDriveAtten = GetRxDriveAtten();
 
             //Extra atten
@@ -518,16 +518,16 @@ namespace Keysight.ObtPhysics.NG.E7760x
             }
 
             RhHwSettingsSingle ret = new RhHwSettingsSingle();
-            ret.TX_ATT6_3_dB.val = TxThA;
-            ret.ATT6_1_dB.val = TxThB;
-            ret.ATT6_2_dB.val = TxThC;
-            ret.ATT7_1_DAC.val = TxThD;
+            ret.TX_ATT6_3_dB.val = txLoAtten;
+            ret.ATT6_1_dB.val = txIfAtten1;
+            ret.ATT6_2_dB.val = txIfAtten2;
+            ret.ATT7_1_DAC.val = txMmwDac;
 
             ret.TX_24G_28G_SEL.val = txFilter;
 
-            ret.RX_ATT6_3_dB.val = RxThA;
-            ret.ATT6_4_dB.val = RxThB;
-            ret.ATT7_2_DAC.val = RxThC;
+            ret.RX_ATT6_3_dB.val = rxLoAtten;
+            ret.ATT6_4_dB.val = rxIfAtten;
+            ret.ATT7_2_DAC.val = rxMmwDac;
             ret.ATT7_3_dB.val = RxDriveAtten;
 
             ret.ATT7_1_DAC_Min.val = GetMmwDacMin();
@@ -701,9 +701,9 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 return;
 
             uint TR_CTRL = extraAtten ? 0x2U : 0x0; //If better isolation is desired, select the 20dB att on RH (enables t/r switch)
-            uint twentyDBen = (uint)(extraAtten ? 0 : 1); //1= connects 10dB atten on RH control board, which improves noise floor but uses up 10dB of our TX budget on short line lengths
+            uint att10En = (uint)(extraAtten ? 0 : 1); //1= connects 10dB atten on RH control board, which improves noise floor but uses up 10dB of our TX budget on short line lengths
             m_LatchDhcsTrCtrl[TX_INDEX].LazyWrite(TR_CTRL);
-            setFastLatch(m_LatchDhcsAtt10En, (int)twentyDBen, TX_INDEX);
+            setFastLatch(m_LatchDhcsAtt10En, (int)att10En, TX_INDEX);
         }
 
         void SetExtraRxAtten(bool extraAtten)
