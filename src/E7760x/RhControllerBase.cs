@@ -426,7 +426,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 				fileStartAddress = 0x4000;
 
 				// Strip off 16KB bootloader code
-				fs.Seek((long)fileStartAddress, SeekOrigin.Begin);
+				fs.Seek(fileStartAddress, SeekOrigin.Begin);
 				length -= fileStartAddress;
 
 				Agilent.Physics.Logging.PhysicsTrace.Trace(System.Diagnostics.TraceEventType.Information, "RhController" + LogicalId.ToString() + " - Rebooting RF Head");
@@ -603,7 +603,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 			{
 				UInt32 adcVal;
 				RemoteHeadSession.ReadAbus((RH_Abus)m_DiagNodes[nameUpper], out adcVal);
-				return (double)adcVal / 1000.0;
+				return adcVal / 1000.0;
 			}
 			else
 			{
@@ -807,7 +807,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 			{
 				int tempVal;
 				m_LatchTempMcu.Read(out tempVal);
-				double tempc = ((double)tempVal) * 0.1;
+				double tempc = tempVal * 0.1;
 				ShadowTemperature.Update(tempc);
 			}
 

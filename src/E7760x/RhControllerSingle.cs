@@ -644,7 +644,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             val = Math.Max((ushort)Math.Min(val, GetMmwDacMax()), GetMmwDacMin());
 
             //latch takes a 16-bit number, with 12-bit val in upper region
-            return val = (ushort)(val << 2);
+            return (ushort)(val << 2);
         }
 
         ushort GetMmwDacMin()
@@ -701,9 +701,9 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 return;
 
             uint TR_CTRL = extraAtten ? 0x2U : 0x0; //If better isolation is desired, select the 20dB att on RH (enables t/r switch)
-            uint att10En = (uint)(extraAtten ? 0 : 1); //1= connects 10dB atten on RH control board, which improves noise floor but uses up 10dB of our TX budget on short line lengths
+            int att10En = extraAtten ? 0 : 1; //1= connects 10dB atten on RH control board, which improves noise floor but uses up 10dB of our TX budget on short line lengths
             m_LatchDhcsTrCtrl[TX_INDEX].LazyWrite(TR_CTRL);
-            setFastLatch(m_LatchDhcsAtt10En, (int)att10En, TX_INDEX);
+            setFastLatch(m_LatchDhcsAtt10En, att10En, TX_INDEX);
         }
 
         void SetExtraRxAtten(bool extraAtten)
@@ -785,7 +785,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
         void TestSynthFreq(ulong freqMHz, int param)
         {
-            double freqHz = (double)freqMHz * 1e6;
+            double freqHz = freqMHz * 1e6;
             SetCalibrationFrequency(freqHz);
         }
         
