@@ -815,7 +815,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 		}
 
 		//
-		// Sigdelay tune
+		// Trigger DAC
 		//
 		protected double QueryTriggerDac(RhTrigDacType dacType)
 		{

@@ -157,7 +157,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         /// <summary>
         /// On or off the RF power
         /// </summary>
-        /// <param name="powerOn"></param>
+        /// <param name="powerUp"></param>
         void SetRfPower(bool powerUp);
 
         /// <summary>
@@ -353,7 +353,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         // Status monitors
         
         /// <summary>
-        /// Returns the current TX sequence step.
+        /// Returns the current RX sequence step.
         /// </summary>
         int GetCurrentRxSequenceStep();
 
