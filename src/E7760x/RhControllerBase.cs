@@ -165,16 +165,16 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
 			switch (HwId)
 			{
-				case 0xBB:
+				case HwSystemConfig.HWID_RH:
 					Model = "M1650A";
 					break;
-				case 0xCD:
+				case HwSystemConfig.HWID_RH_28GHZ:
 					Model = "M1620A";
 					break;
-				case 0xD5:
+				case HwSystemConfig.HWID_RH_DS:
 					Model = "M1720A";
 					break;
-				case 0xE9:
+				case HwSystemConfig.HWID_RH_DB:
 					Model = "M1740A";
 					// Assemblies from rev 2 on reuse the rev 1 head cal
 					int rev = HwRev >= 2 ? 1 : HwRev;
@@ -426,7 +426,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 				fileStartAddress = 0x4000;
 
 				// Strip off 16KB bootloader code
-				fs.Seek((long)fileStartAddress, SeekOrigin.Begin);
+				fs.Seek(fileStartAddress, SeekOrigin.Begin);
 				length -= fileStartAddress;
 
 				Agilent.Physics.Logging.PhysicsTrace.Trace(System.Diagnostics.TraceEventType.Information, "RhController" + LogicalId.ToString() + " - Rebooting RF Head");
@@ -538,7 +538,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 			//
 			// Detect support for blanking
 			//
-			if (HwId == 0xBB)
+			if (HwId == HwSystemConfig.HWID_RH)
 			{
 				if (HwRev < 2)
 				{
@@ -603,7 +603,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 			{
 				UInt32 adcVal;
 				RemoteHeadSession.ReadAbus((RH_Abus)m_DiagNodes[nameUpper], out adcVal);
-				return (double)adcVal / 1000.0;
+				return adcVal / 1000.0;
 			}
 			else
 			{
@@ -656,10 +656,10 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
 			switch (HwId)
 			{
-			case 0xD5:
+			case HwSystemConfig.HWID_RH_DS:
 				m_LatchLoDetectorM1720.Read(out out_val);
 				break;
-			case 0xE9: //m1740
+			case HwSystemConfig.HWID_RH_DB: //m1740
 				m_LatchLoTxDetM1740.Read(out out_val);
 				break;
 			default:
@@ -675,10 +675,10 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
 			switch (HwId)
 			{
-			case 0xD5:
+			case HwSystemConfig.HWID_RH_DS:
 				m_LatchLoDetectorM1720.Read(out out_val);
 				break;
-			case 0xE9: //m1740
+			case HwSystemConfig.HWID_RH_DB: //m1740
 				m_LatchLoRxDetM1740.Read(out out_val);
 				break;
 			default:
@@ -807,7 +807,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 			{
 				int tempVal;
 				m_LatchTempMcu.Read(out tempVal);
-				double tempc = ((double)tempVal) * 0.1;
+				double tempc = tempVal * 0.1;
 				ShadowTemperature.Update(tempc);
 			}
 
@@ -815,16 +815,16 @@ namespace Keysight.ObtPhysics.NG.E7760x
 		}
 
 		//
-		// Sigdelay tune
+		// Trigger DAC
 		//
 		protected double QueryTriggerDac(RhTrigDacType dacType)
 		{
 			int indexOffset = (LogicalId * 3) + (int)dacType;
 
-			double dummyData = 0.0;
-			m_calDataManager.GetCalFileValue(7165, indexOffset, out dummyData);
+			double dacValue = 0.0;
+			m_calDataManager.GetCalFileValue(CalFileNumbers.CAL_FN_SRC_TRIGGER_DAC, indexOffset, out dacValue);
 
-			return dummyData;
+			return dacValue;
 		}
 
 		public virtual void SetTriggerDac(RhTrigDacType dacType, uint dacVal)

@@ -124,7 +124,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             m_LatchDhcsLoAtten[1] = GetLatch("RH RCV_LO_ATTEN" + suffix);
             
             //more latches with different names
-            if(HwId == 205)
+            if(HwId == HwSystemConfig.HWID_RH_28GHZ)
             {
                 m_LatchDhcsAtt10En[0] = GetLatch("RH TRANS_ATT_10_EN" + suffix);
                 m_LatchDhcsAtt10En[1] = GetLatch("RH RCV_ATT_10_EN" + suffix);
@@ -268,11 +268,11 @@ namespace Keysight.ObtPhysics.NG.E7760x
             m_LatchControlAll.Read(out ctrl);
             m_LatchControlAll.Write(ctrl);
 
-            if (HwId == 205 || HwRev >= 1)
+            if (HwId == HwSystemConfig.HWID_RH_28GHZ || HwRev >= 1)
             {
                 //These are common to all external LO operation
                 m_LatchExtLoEn.Write(1);
-                if(HwId == 205 && HwRev >= 1)
+                if(HwId == HwSystemConfig.HWID_RH_28GHZ && HwRev >= 1)
                 {
                     //fe525 multiplies up external LO, we don't
                     m_LatchLoMultEn.Write(0);
@@ -295,7 +295,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
             //Valon branch switches
             if(m_LatchDhcsRxMixEn[0] != null) InitLatchPair(m_LatchDhcsRxMixEn, 1);
-            if (HwId == 205 || HwRev >= 2) InitLatchPair(m_LatchDhcsAtt10En, 1);
+            if (HwId == HwSystemConfig.HWID_RH_28GHZ || HwRev >= 2) InitLatchPair(m_LatchDhcsAtt10En, 1);
             else InitLatchPair(m_LatchDhcsRxIfEn, 1);
             InitLatchPair(m_LatchDhcsRxLoEn, 1);
             InitLatchPair(m_LatchDhcsRxPwrEn, 1);
@@ -486,48 +486,48 @@ namespace Keysight.ObtPhysics.NG.E7760x
             //Interpreting the thermometer codes is annoyingly complicated
 
             //LO atten is a thermometer code
-            byte TxThA = (byte)((~m_LatchDhcsLoAtten[TX_INDEX].Value & 0x7) << 1);
+            byte txLoAtten = (byte)((~m_LatchDhcsLoAtten[TX_INDEX].Value & 0x7) << 1);
 
             //IF atten
-            byte TxThB = (byte)((~m_LatchDhcsAttenTx1[TX_INDEX].Value & 0x7) << 1);
-            byte TxThC = (byte)((~m_LatchDhcsAttenTx2[TX_INDEX].Value & 0x7) << 1);
+            byte txIfAtten1 = (byte)((~m_LatchDhcsAttenTx1[TX_INDEX].Value & 0x7) << 1);
+            byte txIfAtten2 = (byte)((~m_LatchDhcsAttenTx2[TX_INDEX].Value & 0x7) << 1);
 
             //MMW attens
-            ushort TxThD = (ushort)(m_LatchMmwDacValC.Value >> 2);
+            ushort txMmwDac = (ushort)(m_LatchMmwDacValC.Value >> 2);
 
             //FE515 added filter select
             bool txFilter = GetTxFilter();
 
             //Extra atten
-            if (HwId == 205 || HwRev >= 2)
+            if (HwId == HwSystemConfig.HWID_RH_28GHZ || HwRev >= 2)
             {
                 ulong txTrCtrl = m_LatchDhcsTrCtrl[TX_INDEX].Value;
             }
             //Rx
             //LO atten is a thermometer code
-            byte RxThA = (byte)((~m_LatchDhcsLoAtten[RX_INDEX].Value & 0x7) << 1);
+            byte rxLoAtten = (byte)((~m_LatchDhcsLoAtten[RX_INDEX].Value & 0x7) << 1);
 
-            byte RxThB = (byte)((~m_LatchDhcsAttenRx1[RX_INDEX].Value & 0x7) << 1);
-            ushort RxThC = (ushort)(m_LatchMmwDacValB.Value >> 2);
+            byte rxIfAtten = (byte)((~m_LatchDhcsAttenRx1[RX_INDEX].Value & 0x7) << 1);
+            ushort rxMmwDac = (ushort)(m_LatchMmwDacValB.Value >> 2);
             byte RxDriveAtten = GetRxDriveAtten();
 
             //Extra atten
-            if (HwId == 205 || HwRev >= 1)
+            if (HwId == HwSystemConfig.HWID_RH_28GHZ || HwRev >= 1)
             {
                 ulong rxTrCtrl = m_LatchDhcsTrCtrl[RX_INDEX].Value;
             }
 
             RhHwSettingsSingle ret = new RhHwSettingsSingle();
-            ret.TX_ATT6_3_dB.val = TxThA;
-            ret.ATT6_1_dB.val = TxThB;
-            ret.ATT6_2_dB.val = TxThC;
-            ret.ATT7_1_DAC.val = TxThD;
+            ret.TX_ATT6_3_dB.val = txLoAtten;
+            ret.ATT6_1_dB.val = txIfAtten1;
+            ret.ATT6_2_dB.val = txIfAtten2;
+            ret.ATT7_1_DAC.val = txMmwDac;
 
             ret.TX_24G_28G_SEL.val = txFilter;
 
-            ret.RX_ATT6_3_dB.val = RxThA;
-            ret.ATT6_4_dB.val = RxThB;
-            ret.ATT7_2_DAC.val = RxThC;
+            ret.RX_ATT6_3_dB.val = rxLoAtten;
+            ret.ATT6_4_dB.val = rxIfAtten;
+            ret.ATT7_2_DAC.val = rxMmwDac;
             ret.ATT7_3_dB.val = RxDriveAtten;
 
             ret.ATT7_1_DAC_Min.val = GetMmwDacMin();
@@ -644,20 +644,20 @@ namespace Keysight.ObtPhysics.NG.E7760x
             val = Math.Max((ushort)Math.Min(val, GetMmwDacMax()), GetMmwDacMin());
 
             //latch takes a 16-bit number, with 12-bit val in upper region
-            return val = (ushort)(val << 2);
+            return (ushort)(val << 2);
         }
 
         ushort GetMmwDacMin()
         {
-            if (HwId == 205)
-                return (ushort)(8250);
+            if (HwId == HwSystemConfig.HWID_RH_28GHZ)
+                return HardwareConstants.HD_MIN_ATT7_1_DAC_28G;
             else
-                return (ushort)(13824); 
+                return HardwareConstants.HD_MIN_ATT7_1_DAC_60G; 
         }
 
         ushort GetMmwDacMax()
         {
-            return (ushort)(16383);
+            return HardwareConstants.HD_MAX_ATT7_1_DAC;
         }
 
         void SetRxIfAtten(byte atten)
@@ -697,13 +697,13 @@ namespace Keysight.ObtPhysics.NG.E7760x
             //fe515/8 rev 2 controls T-R att with signals to control board
             //fe515 rev 1 controls it with RH2
             //fe560 always uses control board
-            if (HwId == 187 && HwRev < 2)
+            if (HwId == HwSystemConfig.HWID_RH && HwRev < 2)
                 return;
 
             uint TR_CTRL = extraAtten ? 0x2U : 0x0; //If better isolation is desired, select the 20dB att on RH (enables t/r switch)
-            uint twentyDBen = (uint)(extraAtten ? 0 : 1); //1= connects 10dB atten on RH control board, which improves noise floor but uses up 10dB of our TX budget on short line lengths
+            int att10En = extraAtten ? 0 : 1; //1= connects 10dB atten on RH control board, which improves noise floor but uses up 10dB of our TX budget on short line lengths
             m_LatchDhcsTrCtrl[TX_INDEX].LazyWrite(TR_CTRL);
-            setFastLatch(m_LatchDhcsAtt10En, (int)twentyDBen, TX_INDEX);
+            setFastLatch(m_LatchDhcsAtt10En, att10En, TX_INDEX);
         }
 
         void SetExtraRxAtten(bool extraAtten)
@@ -758,7 +758,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         void EnableCalibrationSource(bool isEnabled, bool useDoubler)
         {
             //Enable synth control by chip
-            if (HwId == 205 || HwRev >= 1)
+            if (HwId == HwSystemConfig.HWID_RH_28GHZ || HwRev >= 1)
             {
                 m_LatchCalPllCe.LazyWrite(1);
             }
@@ -785,7 +785,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
         void TestSynthFreq(ulong freqMHz, int param)
         {
-            double freqHz = (double)freqMHz * 1e6;
+            double freqHz = freqMHz * 1e6;
             SetCalibrationFrequency(freqHz);
         }
         
