@@ -127,7 +127,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         //------------------------------------------------------------------------
         public HwController GetController(int slot, int subaddr)
         {
-            return slot == 4 && HwSystemConfig.HwAvailableVersion.HeadAvailable(subaddr) ? (HwController)GetRhController(subaddr)
+            return slot == HwSystemConfig.SLOT_RH && HwSystemConfig.HwAvailableVersion.HeadAvailable(subaddr) ? (HwController)GetRhController(subaddr)
                 : null;
         }
 
@@ -145,7 +145,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         {
             for (uint i = 0; i < m_RhControllers.Length; i++)
             {
-                SafeCtrlShutDown(this.GetController(4, (int)i));
+                SafeCtrlShutDown(this.GetController(HwSystemConfig.SLOT_RH, (int)i));
             }
 
             m_RhControllers = new RhControllerBase[0];

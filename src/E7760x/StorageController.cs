@@ -212,7 +212,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             int[] rfHeadHwIDs = new int[HwSystemConfig.MAX_RH];
             for (int i = 0; i < HwSystemConfig.MAX_RH; i++)
             {
-                IRhController rhController = (IRhController)m_InstrumentServices.GetController(4, i);
+                IRhController rhController = (IRhController)m_InstrumentServices.GetController(HwSystemConfig.SLOT_RH, i);
                 if (rhController != null)
                 {
                     rfHeadHwIDs[i] = rhController.HwId;
@@ -256,7 +256,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 {
                     for (int headNum = 0; headNum < HwSystemConfig.MAX_RH; headNum++)
                     {
-                        IRhController rfHead = (IRhController)m_InstrumentServices.GetController(4, headNum);
+                        IRhController rfHead = (IRhController)m_InstrumentServices.GetController(HwSystemConfig.SLOT_RH, headNum);
                         if (rfHead != null)
                         {
                             // Generic files are not assigned to 213 and 233 Heads
@@ -501,7 +501,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         int GetSubIndexForAssemblyUpdating(int slot, int subaddr, string targetDescription)
         {
             int subIndex;
-            if (slot == 4)
+            if (slot == HwSystemConfig.SLOT_RH)
             {
                 if (targetDescription == HwSystemConfig.ASM_NAME_RH)
                 {
