@@ -75,7 +75,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
                     var hwAvail = availableVersions.RfHead(i);
 
-                    if (hwAvail.HwID == 233)
+                    if (hwAvail.HwID == HwSystemConfig.HWID_RH_DB)
                     {
                         if (hwAvail.HwRev == 0) continue;
 
@@ -86,7 +86,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                         rhConfig.txPortConfig = RhTxPortConfig.TxRx;
                         m_RhControllers[i] = new RhController_M1740A_1(IOManager, CalDataManager, i, m_RhSessions[i], null, null, ShadowTemperatures.RFHead, rhConfig);
                     }
-                    else if (hwAvail.HwID == 213)
+                    else if (hwAvail.HwID == HwSystemConfig.HWID_RH_DS)
                     {
                         m_RhControllers[i] = new RhControllerDouble(IOManager, CalDataManager, i, m_RhSessions[i], null, null, ShadowTemperatures.RFHead[i], rhConfig);
                     }

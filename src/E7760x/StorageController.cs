@@ -187,7 +187,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             HwAvailableVersion availableVersions = config.HwAvailableVersion;
             int headIfHwId = availableVersions.HeadIF.HwID;
             int headId0 = availableVersions.HeadIF.HwID;
-            bool isSplitBand = ((headIfHwId == 226) && (headId0 > 1));
+            bool isSplitBand = ((headIfHwId == HwSystemConfig.HWID_HEAD_IF2) && (headId0 > 1));
 
             List<CalFile>[] returnList = new List<CalFile>[isSplitBand ? 2 : 1];
             for (int i = 0; i < returnList.Length; i++)
@@ -260,7 +260,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                         if (rfHead != null)
                         {
                             // Generic files are not assigned to 213 and 233 Heads
-                            if (hwID == 0 && (rfHead.HwId == 213 || rfHead.HwId == 233))
+                            if (hwID == 0 && (rfHead.HwId == HwSystemConfig.HWID_RH_DS || rfHead.HwId == HwSystemConfig.HWID_RH_DB))
                             {
                                 continue;
                             }
