@@ -219,16 +219,16 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 }
             }
 
-            Dictionary<int, int> headNumTxModules = new Dictionary<int, int>()
+            Dictionary<int, int> ucCableLossTables = new Dictionary<int, int>()
             {
                 {187, 8181},
                 {205, 8181},
                 {213, 8181},
                 {233, 8191},
             };
-            var calFileCableLossRedirect = new CalFileCableLossRedirect(this.m_CalDataManager, 7131, rfHeadHwIDs, headNumTxModules);
+            var ucCableLossRedirect = new CalFileCableLossRedirect(this.m_CalDataManager, 7131, rfHeadHwIDs, ucCableLossTables);
 
-            Dictionary<int, int> headNumTxModules1740A = new Dictionary<int, int>()
+            Dictionary<int, int> dcCableLossTables = new Dictionary<int, int>()
             {
                 {187, 8180},
                 {205, 8180},
@@ -236,15 +236,15 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 {233, 8190},
             };
 
-            var calFileCableLossRedirect1740Ax = new CalFileCableLossRedirect(this.m_CalDataManager, 6231, rfHeadHwIDs, headNumTxModules1740A);
+            var dcCableLossRedirect = new CalFileCableLossRedirect(this.m_CalDataManager, 6231, rfHeadHwIDs, dcCableLossTables);
 
-            var baseboxCalFiles = new List<CalFile>()
+            var cableLossRedirectFiles = new List<CalFile>()
             {
-                calFileCableLossRedirect,
-                calFileCableLossRedirect1740Ax,
+                ucCableLossRedirect,
+                dcCableLossRedirect,
             };
-            m_CalDataManager.AddFilesToCalManager(baseboxCalFiles, errList);
-            baseBoxCalFiles.AddRange(baseboxCalFiles);
+            m_CalDataManager.AddFilesToCalManager(cableLossRedirectFiles, errList);
+            baseBoxCalFiles.AddRange(cableLossRedirectFiles);
         }
 
         //------------------------------------------------------------------------
