@@ -226,7 +226,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 {213, 8181},
                 {233, 8191},
             };
-            var ucCableLossRedirect = new CalFileCableLossRedirect(this.m_CalDataManager, 7131, rfHeadHwIDs, ucCableLossTables);
+            var ucCableLossRedirect = new CalFileCableLossRedirect(this.m_CalDataManager, CalFileNumbers.CAL_FN_SRC_RH_UC_CABLE_LOSS_OFFSET, rfHeadHwIDs, ucCableLossTables);
 
             Dictionary<int, int> dcCableLossTables = new Dictionary<int, int>()
             {
@@ -236,7 +236,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 {233, 8190},
             };
 
-            var dcCableLossRedirect = new CalFileCableLossRedirect(this.m_CalDataManager, 6231, rfHeadHwIDs, dcCableLossTables);
+            var dcCableLossRedirect = new CalFileCableLossRedirect(this.m_CalDataManager, CalFileNumbers.CAL_FN_RCV_RH_DC_CABLE_LOSS_OFFSET, rfHeadHwIDs, dcCableLossTables);
 
             var cableLossRedirectFiles = new List<CalFile>()
             {
