@@ -101,7 +101,7 @@ namespace Keysight.ObtPhysics
             //Build RemoteHeads
             try
             {
-                HwAvailableVersion config = m_InstrumentServices.HwSystemConfig.HwAvailableVersion;
+                HwAvailableVersion availableVersions = m_InstrumentServices.HwSystemConfig.HwAvailableVersion;
 
                 bool isIOSimulation = m_InstrumentServices.HwSystemConfig.HwStartupConfig.IsIOSimulation;
                 {
@@ -116,7 +116,7 @@ namespace Keysight.ObtPhysics
                             uint hw_minor = ver[4] & (uint)0xFFFF;
                             PhysicsTrace.Trace(TraceEventType.Information, string.Format("RRH present - HW:{0}.{1}, FPGA:{2:x8}, FW:{3:x8}, Protocol:{4}",
                                 hw_major,hw_minor, ver[0],ver[1],rhSession.protoVersion));
-                            config.RfHead(0).Set((int)hw_major, (int)hw_minor);
+                            availableVersions.RfHead(0).Set((int)hw_major, (int)hw_minor);
                         }
                         else
                         {
