@@ -113,7 +113,7 @@ namespace Keysight.ObtPhysics
                         if (status == 0)
                         {
                             uint hw_major = ver[4] >> 16;
-                            uint hw_minor = ver[4] & (uint)0xFFFF;
+                            uint hw_minor = ver[4] & 0xFFFF;
                             PhysicsTrace.Trace(TraceEventType.Information, string.Format("RRH present - HW:{0}.{1}, FPGA:{2:x8}, FW:{3:x8}, Protocol:{4}",
                                 hw_major,hw_minor, ver[0],ver[1],rhSession.protoVersion));
                             availableVersions.RfHead(0).Set((int)hw_major, (int)hw_minor);
