@@ -59,8 +59,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
         static public void SetAssemblyHeader(WbuBoardInfo info, string headerString)
         {
-            var newData = new string[9]; // 9 = 8 fields + 1, due to zero-based indexing and one header.
-            newData = headerString.Split(',');
+            var newData = headerString.Split(',');
 
             // Revision encoded as revision number then the hardware upgrade level.
             UInt16 majorRev = Convert.ToUInt16(Int32.Parse(newData[0]));
