@@ -100,7 +100,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             HeadIF.Clear();
             FilterAo.Clear();
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < HwSystemConfig.MAX_LO; i++)
             {
                 LoHv[i].Clear();
             }

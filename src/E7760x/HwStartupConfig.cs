@@ -37,7 +37,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         public DeviceStartupConfig HeadIF { get; private set; } = new DeviceStartupConfig(true, true);
         public DeviceStartupConfig AddOnReference { get; private set; } = new DeviceStartupConfig();
 
-        private DeviceStartupConfig[] LoDsc = new DeviceStartupConfig[4]
+        private DeviceStartupConfig[] LoDsc = new DeviceStartupConfig[HwSystemConfig.MAX_LO]
             {new DeviceStartupConfig(true, true), new DeviceStartupConfig(true, true), new DeviceStartupConfig(true, true),
              new DeviceStartupConfig() };
         private DeviceStartupConfig[] RfHeadDsc = new DeviceStartupConfig[HwSystemConfig.MAX_RH];
