@@ -58,12 +58,12 @@ namespace Keysight.ObtPhysics.NG.E7760x
             const uint MMWHEAD_M1720_HW_ID = 213;  // From M92035-12034-9213.bdfx; shared asics, one set for M1720A-FRH / M1722A-FRH
             const uint MMWHEAD_M1740_HW_ID = 233;  // From M92035-12034-9233.bdfx; shared asics, one set for M1930A-FRH / M1931A-FRH
 
-            const uint M9187_HW_ID_M1_0 = 0;  // M1g firmware from M9187.bdfx
-            const uint M9187_HW_ID_P1_5 = 1;  // For P1.5 SN 16727 and later
-            const uint M9187_HW_ID_PILOT = 2;  // For Pilot SN 15011 and earlier
-            const uint M9233_HW_ID_M1_0 = 0;  // M1g firmware from M923x.bdfx
-            const uint M9233_HW_ID_P1_5 = 1;  // For P1.5 SN 16727 and later
-            const uint M9233_HW_ID_PILOT = 2;  // For Pilot SN 15011 and earlier
+            const uint M9187_HW_REV_M1_0 = 0;  // M1g firmware from M9187.bdfx
+            const uint M9187_HW_REV_P1_5 = 1;  // For P1.5 SN 16727 and later
+            const uint M9187_HW_REV_PILOT = 2;  // For Pilot SN 15011 and earlier
+            const uint M9233_HW_REV_M1_0 = 0;  // M1g firmware from M923x.bdfx
+            const uint M9233_HW_REV_P1_5 = 1;  // For P1.5 SN 16727 and later
+            const uint M9233_HW_REV_PILOT = 2;  // For Pilot SN 15011 and earlier
 
             List<MultiDeviceParserInfo> m9187_M1_0_Latches = new List<MultiDeviceParserInfo>();
             List<MultiDeviceParserInfo> m9187_P1_5_Latches = new List<MultiDeviceParserInfo>();
@@ -81,13 +81,13 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 {
                     switch (hwRev)
                     {
-                        case M9187_HW_ID_M1_0:
+                        case M9187_HW_REV_M1_0:
                             m9187_M1_0_Latches.Add(item);
                             break;
-                        case M9187_HW_ID_P1_5:
+                        case M9187_HW_REV_P1_5:
                             m9187_P1_5_Latches.Add(item);
                             break;
-                        case M9187_HW_ID_PILOT:
+                        case M9187_HW_REV_PILOT:
                             m9187_Pilot_Latches.Add(item);
                             break;
                         default:  // default to M1G rev
@@ -108,11 +108,11 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 {
                     switch (hwRev)
                     {
-                        case M9233_HW_ID_M1_0:
+                        case M9233_HW_REV_M1_0:
                             m9233_M1_0_Latches.Add(item);
                             break;
-                        case M9233_HW_ID_P1_5:
-                        case M9233_HW_ID_PILOT:
+                        case M9233_HW_REV_P1_5:
+                        case M9233_HW_REV_PILOT:
                         case 3:
                             m9233_Pilot_Latches.Add(item);
                             break;
