@@ -198,7 +198,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                         case -1:
                             if (log)
                             {
-                                PhysicsTrace.Trace(TraceEventType.Information, string.Format("LoadDefaults ALL"));
+                                PhysicsTrace.Trace(TraceEventType.Information, "LoadDefaults ALL");
                             }
                             m_platform.ResetAllCalData(CalFileResetType.Default);
                             break;
@@ -216,7 +216,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                         case -3:
                             if (log)
                             {
-                                PhysicsTrace.Trace(TraceEventType.Information, string.Format("LoadDefaults and Purge Factory data only"));
+                                PhysicsTrace.Trace(TraceEventType.Information, "LoadDefaults and Purge Factory data only");
                             }
                             m_platform.ResetAllCalData(CalFileResetType.PurgeDataFactory);
                             break;
@@ -225,7 +225,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                         case -4:
                             if (log)
                             {
-                                PhysicsTrace.Trace(TraceEventType.Information, string.Format("LoadDefaults and Purge all"));
+                                PhysicsTrace.Trace(TraceEventType.Information, "LoadDefaults and Purge all");
                             }
                             m_platform.ResetAllCalData(CalFileResetType.PurgeDataAll);
                             break;
