@@ -75,7 +75,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
 
                     var hwAvail = availableVersions.RfHead(i);
 
-                    if (hwAvail.HwID == 233)
+                    if (hwAvail.HwID == HwSystemConfig.HWID_RH_DB)
                     {
                         if (hwAvail.HwRev == 0) continue;
 
@@ -86,7 +86,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
                         rhConfig.txPortConfig = RhTxPortConfig.TxRx;
                         m_RhControllers[i] = new RhController_M1740A_1(IOManager, CalDataManager, i, m_RhSessions[i], null, null, ShadowTemperatures.RFHead, rhConfig);
                     }
-                    else if (hwAvail.HwID == 213)
+                    else if (hwAvail.HwID == HwSystemConfig.HWID_RH_DS)
                     {
                         m_RhControllers[i] = new RhControllerDouble(IOManager, CalDataManager, i, m_RhSessions[i], null, null, ShadowTemperatures.RFHead[i], rhConfig);
                     }
@@ -127,7 +127,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         //------------------------------------------------------------------------
         public HwController GetController(int slot, int subaddr)
         {
-            return slot == 4 && HwSystemConfig.HwAvailableVersion.HeadAvailable(subaddr) ? (HwController)GetRhController(subaddr)
+            return slot == HwSystemConfig.SLOT_RH && HwSystemConfig.HwAvailableVersion.HeadAvailable(subaddr) ? (HwController)GetRhController(subaddr)
                 : null;
         }
 
@@ -145,7 +145,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         {
             for (uint i = 0; i < m_RhControllers.Length; i++)
             {
-                SafeCtrlShutDown(this.GetController(4, (int)i));
+                SafeCtrlShutDown(this.GetController(HwSystemConfig.SLOT_RH, (int)i));
             }
 
             m_RhControllers = new RhControllerBase[0];

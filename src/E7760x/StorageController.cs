@@ -187,7 +187,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
             HwAvailableVersion availableVersions = config.HwAvailableVersion;
             int headIfHwId = availableVersions.HeadIF.HwID;
             int headId0 = availableVersions.HeadIF.HwID;
-            bool isSplitBand = ((headIfHwId == 226) && (headId0 > 1));
+            bool isSplitBand = ((headIfHwId == HwSystemConfig.HWID_HEAD_IF2) && (headId0 > 1));
 
             List<CalFile>[] returnList = new List<CalFile>[isSplitBand ? 2 : 1];
             for (int i = 0; i < returnList.Length; i++)
@@ -212,23 +212,23 @@ namespace Keysight.ObtPhysics.NG.E7760x
             int[] rfHeadHwIDs = new int[HwSystemConfig.MAX_RH];
             for (int i = 0; i < HwSystemConfig.MAX_RH; i++)
             {
-                IRhController rhController = (IRhController)m_InstrumentServices.GetController(4, i);
+                IRhController rhController = (IRhController)m_InstrumentServices.GetController(HwSystemConfig.SLOT_RH, i);
                 if (rhController != null)
                 {
                     rfHeadHwIDs[i] = rhController.HwId;
                 }
             }
 
-            Dictionary<int, int> headNumTxModules = new Dictionary<int, int>()
+            Dictionary<int, int> ucCableLossTables = new Dictionary<int, int>()
             {
                 {187, 8181},
                 {205, 8181},
                 {213, 8181},
                 {233, 8191},
             };
-            var calFileCableLossRedirect = new CalFileCableLossRedirect(this.m_CalDataManager, 7131, rfHeadHwIDs, headNumTxModules);
+            var ucCableLossRedirect = new CalFileCableLossRedirect(this.m_CalDataManager, CalFileNumbers.CAL_FN_SRC_RH_UC_CABLE_LOSS_OFFSET, rfHeadHwIDs, ucCableLossTables);
 
-            Dictionary<int, int> headNumTxModules1740A = new Dictionary<int, int>()
+            Dictionary<int, int> dcCableLossTables = new Dictionary<int, int>()
             {
                 {187, 8180},
                 {205, 8180},
@@ -236,15 +236,15 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 {233, 8190},
             };
 
-            var calFileCableLossRedirect1740Ax = new CalFileCableLossRedirect(this.m_CalDataManager, 6231, rfHeadHwIDs, headNumTxModules1740A);
+            var dcCableLossRedirect = new CalFileCableLossRedirect(this.m_CalDataManager, CalFileNumbers.CAL_FN_RCV_RH_DC_CABLE_LOSS_OFFSET, rfHeadHwIDs, dcCableLossTables);
 
-            var baseboxCalFiles = new List<CalFile>()
+            var cableLossRedirectFiles = new List<CalFile>()
             {
-                calFileCableLossRedirect,
-                calFileCableLossRedirect1740Ax,
+                ucCableLossRedirect,
+                dcCableLossRedirect,
             };
-            m_CalDataManager.AddFilesToCalManager(baseboxCalFiles, errList);
-            baseBoxCalFiles.AddRange(baseboxCalFiles);
+            m_CalDataManager.AddFilesToCalManager(cableLossRedirectFiles, errList);
+            baseBoxCalFiles.AddRange(cableLossRedirectFiles);
         }
 
         //------------------------------------------------------------------------
@@ -256,11 +256,11 @@ namespace Keysight.ObtPhysics.NG.E7760x
                 {
                     for (int headNum = 0; headNum < HwSystemConfig.MAX_RH; headNum++)
                     {
-                        IRhController rfHead = (IRhController)m_InstrumentServices.GetController(4, headNum);
+                        IRhController rfHead = (IRhController)m_InstrumentServices.GetController(HwSystemConfig.SLOT_RH, headNum);
                         if (rfHead != null)
                         {
                             // Generic files are not assigned to 213 and 233 Heads
-                            if (hwID == 0 && (rfHead.HwId == 213 || rfHead.HwId == 233))
+                            if (hwID == 0 && (rfHead.HwId == HwSystemConfig.HWID_RH_DS || rfHead.HwId == HwSystemConfig.HWID_RH_DB))
                             {
                                 continue;
                             }
@@ -501,7 +501,7 @@ namespace Keysight.ObtPhysics.NG.E7760x
         int GetSubIndexForAssemblyUpdating(int slot, int subaddr, string targetDescription)
         {
             int subIndex;
-            if (slot == 4)
+            if (slot == HwSystemConfig.SLOT_RH)
             {
                 if (targetDescription == HwSystemConfig.ASM_NAME_RH)
                 {
