@@ -272,7 +272,7 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
         /// <param name="maxDac">man dac</param>
         /// <param name="attenColumn">array index</param>
         /// <returns>dac setting to put hw that compensates for given attenSetting</returns>
-        public static int QueryHeadDacSetting(Keysight.ObtPhysics.NG.Core.CalFiles.CalFile file, double attenSettingdB, double maxSettingdB, int minDac, int maxDac, int attenColumn = 1)
+        public static int QueryHeadDacSetting(Keysight.ObtPhysics.NG.Core.CalFiles.CalFile file, double attenSettingdB, double maxSettingdB, int minDac, int maxDac, int attenColumn = DAC_SENS_ATTEN_COL)
         {
             int dac = QueryHeadDacSetting(file, attenSettingdB, maxSettingdB, attenColumn);
             if (dac <= minDac)
@@ -295,8 +295,8 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
             int idx = 0;
             int maxIdx = file.RowSize - 1;
 
-            int minDac = (int)file[idx, 0];
-            int maxDac = (int)file[maxIdx, 0];
+            int minDac = (int)file[idx, DAC_SENS_CODE_COL];
+            int maxDac = (int)file[maxIdx, DAC_SENS_CODE_COL];
 
             int retVal;
 
@@ -343,12 +343,12 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
 
             // Linear interpolation of DAC value
             // center is at previous index
-            double factor = getData(i, 0) - getData(i - 1, 0);
+            double factor = getData(i, DAC_SENS_CODE_COL) - getData(i - 1, DAC_SENS_CODE_COL);
             factor /= getData(i, attenColumn) - getData(i - 1, attenColumn);
 
             double delta = attenmdB - getData(i - 1, attenColumn);
 
-            retVal = (int)Math.Round(getData(i - 1, 0) + delta * factor);
+            retVal = (int)Math.Round(getData(i - 1, DAC_SENS_CODE_COL) + delta * factor);
 
             // clamp
             if (retVal <= minDac)
@@ -370,7 +370,7 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
         /// <param name="maxAtten">max atten value</param>
         /// <param name="attenColumn">first index of array</param>
         /// <returns>atten value for for given dac setting data</returns>
-        public static double QueryHeadDacAtten(Keysight.ObtPhysics.NG.Core.CalFiles.CalFile file, int dacSetting, int minDacSetting, double minAtten, double maxAtten, int attenColumn = 1)
+        public static double QueryHeadDacAtten(Keysight.ObtPhysics.NG.Core.CalFiles.CalFile file, int dacSetting, int minDacSetting, double minAtten, double maxAtten, int attenColumn = DAC_SENS_ATTEN_COL)
         {
             double retVal = QueryHeadDacAtten(file, dacSetting, minDacSetting, attenColumn);
             if (retVal <= minAtten)
@@ -401,23 +401,23 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
                 dacSetting = minDacSetting;
 
             // if out of range, limit.
-            if (dacSetting <= file[idx, 0]) return minOut;
-            if (dacSetting >= file[maxIdx, 0]) return maxOut;
+            if (dacSetting <= file[idx, DAC_SENS_CODE_COL]) return minOut;
+            if (dacSetting >= file[maxIdx, DAC_SENS_CODE_COL]) return maxOut;
 
             // if not, we may need to interpolate
             int i;
             for (i = idx + 1; i <= maxIdx; i++)
             {
-                if (file[i, 0] >= dacSetting)
+                if (file[i, DAC_SENS_CODE_COL] >= dacSetting)
                     break;
             }
 
             // Linear interpolation of DAC value
             // center is at previous index
             double factor = file[i, attenColumn] - file[i - 1, attenColumn];
-            factor /= file[i, 0] - file[i - 1, 0];
+            factor /= file[i, DAC_SENS_CODE_COL] - file[i - 1, DAC_SENS_CODE_COL];
 
-            double delta = dacSetting - file[i - 1, 0];
+            double delta = dacSetting - file[i - 1, DAC_SENS_CODE_COL];
 
             double retVal = (int)Math.Round(file[i - 1, attenColumn] + delta * factor) / 1000.0;
 
