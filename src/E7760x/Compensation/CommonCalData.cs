@@ -135,8 +135,7 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
 
             int M = (int)((size * baseOffset) / sampleRate);
             phaseStep = -M * 2.0;
-            double deltaData_Hz = (M * sampleRate) / (double)size;
-            return deltaData_Hz;
+            return (M * sampleRate) / size;
         }
 
         /// <summary>
@@ -166,7 +165,6 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
 
             // Declare and fill
             List<DspLib.Complex> retVal = new List<DspLib.Complex>();
-            List<DspLib.Complex> retVal2 = new List<DspLib.Complex>();
 
             if (useFreqStep)
             {
@@ -255,10 +253,7 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
                 }
             }
 
-            // Append to the output vector
-            retVal2.AddRange(retVal);
-
-            return retVal2;
+            return retVal;
         }
         
 
