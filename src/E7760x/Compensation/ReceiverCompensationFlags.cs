@@ -41,8 +41,8 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
             this.EnableCalFilter = true;
             this.CalFilterUseIQMap = true;
 
-            string basePath = CalFileDirectoryInfo.GetBasePath() + @"\HeadCalFlag.txt";
-            if (System.IO.File.Exists(basePath))
+            string headCalFlagPath = CalFileDirectoryInfo.GetBasePath() + @"\HeadCalFlag.txt";
+            if (System.IO.File.Exists(headCalFlagPath))
             {
                 this.CalFilterInclHeadRFResp = false;
             }
