@@ -119,12 +119,12 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
         {
             int rowIndex = index / ColSize;
             int headIndex = index % ColSize; // colIndex
-            CalFile temp = m_headTables[headIndex];
-            if (temp == null || rowIndex >= temp.Size)
+            CalFile headTable = m_headTables[headIndex];
+            if (headTable == null || rowIndex >= headTable.Size)
             {
                 return 0.0;
             }
-            return temp.GetValue(rowIndex);
+            return headTable.GetValue(rowIndex);
         }
         /// <summary>
         /// this is wrapper of GetValue which produce data among m_headTable CalFile data
@@ -181,12 +181,12 @@ namespace Keysight.ObtPhysics.NG.E7760x.Compensation
             // This call sets the value of the cal file.  For some media this is a no-op (cal files are not modifiable).
             int rowIndex = index / ColSize;
             int headIndex = index % ColSize;
-            CalFile temp = m_headTables[headIndex];
-            if (temp == null || rowIndex >= temp.Size)
+            CalFile headTable = m_headTables[headIndex];
+            if (headTable == null || rowIndex >= headTable.Size)
             {
                 return;
             }
-            temp.SetValue(rowIndex, data);
+            headTable.SetValue(rowIndex, data);
             SendItemChanged(index, data);
         }
         /// <summary>
