@@ -9,7 +9,7 @@ using RHCOM = Keysight.ObtPhysics.NG.E7760x.RHCOM;
 
 namespace Keysight.ObtPhysics.NG.E7760x.Compensation
 {
-    // We will create separate caches for LO1 and LO2 (the only heads that we cal with).
+    // One band of a band selection table: its number, start frequency and top of its pass band.
     internal struct BandSelection
     {
         internal int BandNumber;
