@@ -128,7 +128,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO.Flash
         private bool IsFlashSpecificError(int err)
         {
             // Error range 0x20..0x26
-            if (err < 0x20 || err > 38) return false;
+            if (err < 0x20 || err > 0x26) return false;
             return true;
         }
 
