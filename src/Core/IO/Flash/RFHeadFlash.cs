@@ -59,7 +59,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO.Flash
                 throw new ProtocolException("Flash query failed. Error #" + result.ToString());
             }
             string typeStr = GetFlashType(m_flashType);
-            PhysicsTrace.Trace(TraceEventType.Information, string.Format("Head Flash {0} is of type {1}", m_flashId, typeStr));
+            PhysicsTrace.Trace(TRACE_INFO_LEVEL, string.Format("Head Flash {0} is of type {1}", m_flashId, typeStr));
         }
 
         virtual public uint DeviceSize
