@@ -176,7 +176,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO.LatchAddress
 
         protected override void vwrite(byte value)
         {
-            this.writeLatch(1, (uint)value);
+            this.writeLatch(1, value);
         }
 
         protected override void vwrite(UInt16 value)
@@ -210,14 +210,14 @@ namespace Keysight.ObtPhysics.NG.Core.IO.LatchAddress
                     // latch changed: write it out
                     if (m_oldShadow.u64 != this.Shadow.u64)
                     {
-                        writeLatch(4, (uint)Shadow.u32);
+                        writeLatch(4, Shadow.u32);
                     }
                     break;
 
                 case CTRL_DEFER_END_FORCE:
                     m_isDeferred = false;
                     // force the write
-                    writeLatch(4, (uint)Shadow.u32);
+                    writeLatch(4, Shadow.u32);
                     break;
 
                 default:
