@@ -297,9 +297,9 @@ namespace E7760x.Tests
             Assert.Equal((0x456, 0x123), (m_head.GetLoTxLevel(), m_head.GetLoRxLevel()));
             m_sim.Poke(0x018, 0);
 
-            m_sim.Poke(0x014, 0xF6);
+            m_sim.Poke(RHSession.REG_MODEM_RSSI, 0xF6);
             Assert.Equal((-10, -20), ((int)m_head.GetRssi(), (int)m_head.GetRssiCiu()));
-            m_sim.Poke(0x014, 0);
+            m_sim.Poke(RHSession.REG_MODEM_RSSI, 0);
 
             var shadow = m_sim.Platform.InstrumentServices.ShadowTemperatures.RFHead[0];
             shadow.Update(40.0);
