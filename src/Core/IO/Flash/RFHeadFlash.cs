@@ -59,7 +59,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO.Flash
                 throw new ProtocolException("Flash query failed. Error #" + result.ToString());
             }
             string typeStr = GetFlashType(m_flashType);
-            PhysicsTrace.Trace(TraceEventType.Information, string.Format("Head Flash {0} is of type {1}", m_flashId, typeStr));
+            PhysicsTrace.Trace(TRACE_INFO_LEVEL, string.Format("Head Flash {0} is of type {1}", m_flashId, typeStr));
         }
 
         virtual public uint DeviceSize
@@ -128,7 +128,7 @@ namespace Keysight.ObtPhysics.NG.Core.IO.Flash
         private bool IsFlashSpecificError(int err)
         {
             // Error range 0x20..0x26
-            if (err < 0x20 || err > 38) return false;
+            if (err < 0x20 || err > 0x26) return false;
             return true;
         }
 
