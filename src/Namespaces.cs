@@ -1,4 +1,4 @@
-// Namespaces of the plug-in that files import and take nothing from yet.
+// Namespaces of the plug-in that files import and take nothing from.
 
 namespace Keysight.ObtPhysics.PimDataRh { }
 namespace Keysight.ObtPhysics.NG.Core.IO.Modem { }

@@ -650,14 +650,14 @@ namespace Keysight.ObtPhysics.NG.E7760x
         ushort GetMmwDacMin()
         {
             if (HwId == HwSystemConfig.HWID_RH_28GHZ)
-                return HardwareConstants.HD_MIN_ATT7_1_DAC_28G;
+                return (ushort)(8250);
             else
-                return HardwareConstants.HD_MIN_ATT7_1_DAC_60G; 
+                return (ushort)(13824); 
         }
 
         ushort GetMmwDacMax()
         {
-            return HardwareConstants.HD_MAX_ATT7_1_DAC;
+            return (ushort)(16383);
         }
 
         void SetRxIfAtten(byte atten)
